@@ -1,0 +1,26 @@
+using UnityEngine;
+
+public class MainMenuSoundManager : MonoBehaviour
+{
+    public AudioClip ButtonClick;
+    public AudioSource  audio;
+    // Start is called before the first frame update
+    void Start()
+    {
+        audio = GetComponent<AudioSource>();
+        // Kept across scene loads so button clicks still play while scenes change.
+        DontDestroyOnLoad(gameObject);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+    public void ButtonClickPlay()
+    {
+        // Swaps the clip each time, cutting off any sound that is still playing.
+        audio.clip=ButtonClick;
+        audio.Play();
+    }
+}
