@@ -51,7 +51,7 @@ public class GameplayController : MonoBehaviour
 
     public GameObject[] totalplayer;
 
-    private void awake()
+    private void Awake()
     {
 
         SelectedPlayer = totalplayer[PlayerPrefs.GetInt("CurrentVehicle")].gameObject;

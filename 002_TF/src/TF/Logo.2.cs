@@ -8,9 +8,9 @@ namespace TF
   /// Reads a raw 1024 by 645 RGB resource, three bytes per pixel with no header, row by row, and
   /// builds an opaque texture shown through a hidden LogoGUI object.
   /// </summary>
-  class Logo
+  partial class Logo
   {
-    public Logo()
+    void LoadLogo()
     {
       Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
 

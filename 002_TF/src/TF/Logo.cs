@@ -4,10 +4,10 @@ using System.Text;
 using System.Reflection;
 
 namespace TF {
-internal class Logo
+internal partial class Logo
 {
     /// <summary>
-    /// Building the object prints the banner once to the Unity console as its only effect.
+    /// Building the object prints the banner once to the Unity console and shows the logo.
     /// </summary>
     internal Logo()
     {
@@ -31,6 +31,7 @@ internal class Logo
         builder.AppendLine(revisionKey + assembly.GetName().Version.ToString());
         builder.AppendLine("----------------------------------------------");
         Debug.Log(builder.ToString());
+        LoadLogo();
     }
 }
 }

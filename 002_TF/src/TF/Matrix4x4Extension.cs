@@ -76,7 +76,7 @@ public static class Matrix4x4Extension {
 	/// <returns>The 3x3 matrix.</returns>
 	/// <param name="m1">M1.</param>
 	/// <param name="m2">M2.</param>
-	public static Matrix4x4 Multiply3x3(Matrix4x4 m1, Matrix4x4 m2) {
+	public static Matrix4x4 Multiply3x3(this Matrix4x4 m1, Matrix4x4 m2) {
 		Matrix4x4 r = new Matrix4x4();
 		for(int i = 0; i < 3; i++) {
 			for(int j = 0; j < 3; j++) {
@@ -97,7 +97,7 @@ public static class Matrix4x4Extension {
 	/// If you don't use this matrix for 2x3 matrix, then zero out the last row and column.
 	/// </summary>
 	/// <returns>The 3x3 matrix.</returns>
-	public static Matrix4x4 Add4x3(Matrix4x4 m1, Matrix4x4 m2) {
+	public static Matrix4x4 Add4x3(this Matrix4x4 m1, Matrix4x4 m2) {
 		Matrix4x4 r = new Matrix4x4();
 		for (int i = 0; i < 3; i++) {
             // SetColumn also copies the fourth row entry of each sum.

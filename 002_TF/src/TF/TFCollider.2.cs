@@ -11,13 +11,5 @@ public partial class TFCollider : MonoBehaviour {
             go.AddComponent<Type2>();
     }
 
-    void OnEnable() {
-        TFEngine.Instance.RegisterCollider(this);
-    }
-
-    void OnDisable() {
-        TFEngine.Instance.UnregisterCollider(this);
-    }
-
 }
 }

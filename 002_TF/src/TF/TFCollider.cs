@@ -6,7 +6,7 @@ namespace TF
 {
     [RequireComponent(typeof(Collider))] // requires a standard Unity collider as a way to have
     // Unity do collision detection between gameObjects with this component
-    public abstract class TFCollider : MonoBehaviour
+    public abstract partial class TFCollider : MonoBehaviour
     {
         /// <summary>
         /// Invoked by TFCollision.SetupContact for each contact after the engine defaults are

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace TF
 {
     [System.Serializable]
-    public class TFCollision // one single collision between two rigidbodies
+    public partial class TFCollision // one single collision between two rigidbodies
     {
         public TFCollider col0;
         public TFCollider col1;
@@ -13,12 +13,6 @@ namespace TF
         public const int NUMC_MASK = 65535;
         
         public List<TFContactGeom> contactGeoms = new List<TFContactGeom>();
-
-        public void Set(TFCollider col0, TFCollider col1)
-        {
-            this.col0 = col0;
-            this.col1 = col1;
-        }
 
         public void Clear()
         {

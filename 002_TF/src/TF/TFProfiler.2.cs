@@ -5,7 +5,7 @@ using System.Text;
 namespace TF
 {
     [ExecuteInEditMode()]
-    public class TFProfiler : Singleton<TFProfiler>
+    public partial class TFProfiler : Singleton<TFProfiler>
     {
       public class Block
       {

@@ -4,7 +4,7 @@ using System;
 
 namespace TF
 {
-  public class TFResetScale : MonoBehaviour, IComparable<TFResetScale>
+  public partial class TFResetScale : MonoBehaviour, IComparable<TFResetScale>
   {
     internal Vector3 originalBoxSize = Vector3.one;
 

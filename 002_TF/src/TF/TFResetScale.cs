@@ -19,12 +19,8 @@ public partial class TFResetScale : MonoBehaviour, IComparable {
 		    go.AddComponent<Type2>();
 	}
 
-    void OnEnable() {
-        TFEngine.Instance.RegisterResetScale(this);
-    }
-
-    void OnDisable() {
-        TFEngine.Instance.UnregisterResetScale(this);
+    public int CompareTo(object other) {
+        return CompareTo((TFResetScale)other);
     }
 
 }

@@ -8,7 +8,7 @@ namespace TF
 	/// <summary>
 	/// Physics representation of a body: position and orientation are stored in the transform.
 	/// </summary>
-	public class TFRigidbody : MonoBehaviour, IComparable<TFRigidbody>
+	public partial class TFRigidbody : MonoBehaviour, IComparable<TFRigidbody>
 	{
 		[Serializable]
 		public struct Velocity

@@ -4,15 +4,8 @@ using System;
 namespace TF {
 public partial class TFRigidbody : IComparable {
 
-    /// <summary>
-    /// Registering also queues the body for SetMass and forces a re-sort.
-    /// </summary>
-    void OnEnable() {
-        TFEngine.Instance.RegisterRigidbody(this);
-    }
-
-    void OnDisable() {
-        TFEngine.Instance.UnregisterRigidbody(this);
+    public int CompareTo(object other) {
+        return CompareTo((TFRigidbody)other);
     }
 
 }

@@ -91,7 +91,7 @@ public static class Vector3Extension {
 	/// </summary>
 	/// <param name="v">The scale vector.</param>
 	/// <param name="epsilon">Tolerance.</param>
-	public static bool HasScale(this Vector3 v, float epsilon) {
+	public static bool HasScale(this Vector3 v, float epsilon = TFMath.Epsilon) {
 		// The test is two-sided, so a scale of 0.5 or 2 counts as scaled with a small epsilon.
 		if (v.x < 1f - epsilon || v.y < 1f - epsilon || v.z < 1f - epsilon)
 			return true;

@@ -1,0 +1,141 @@
+using TF;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.TF
+{
+    // Joints as a scene joins them: a TFEngine, bodies with box colliders, joint objects at their anchors.
+    public class JointTests
+    {
+        public JointTests()
+        {
+            Player.Reset();
+            new GameObject("Engine").AddComponent<TFEngine>();
+        }
+
+        static TFRigidbody Body(Vector3 pos, bool gravity = true)
+        {
+            var go = new GameObject("Body");
+            go.transform.position = pos;
+            go.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.2f, 0.2f);
+            go.AddComponent<TFBoxCollider>();
+            go.AddComponent<TFMassBehaviour>().computeMode = TFMassBehaviour.ComputeMode.ValueIsFinalMass;
+            var body = go.AddComponent<TFRigidbody>();
+            body.noGravity = !gravity;
+            return body;
+        }
+
+        static T Joint<T>(Vector3 anchor, TFRigidbody body0, TFRigidbody body1 = null) where T : TFJoint
+        {
+            var joint = new GameObject(typeof(T).Name).AddComponent<T>();
+            joint.transform.position = anchor;
+            joint.body0 = body0;
+            joint.body1 = body1;
+            return joint;
+        }
+
+        [Fact] // P7: a ball pendulum swings at its length, AddTorque turns a hinge, AddForce moves a slider
+        public void JointsMoveTheirBodies()
+        {
+            var bob = Body(new Vector3(1, 0, 0));
+            Joint<TFBall>(Vector3.zero, bob);
+            var wheel = Body(new Vector3(0, 0, 5), false);
+            var hinge = Joint<TFHinge>(wheel.transform.position, wheel);
+            var cart = Body(new Vector3(5, 0, 0), false);
+            var slider = Joint<TFSlider>(cart.transform.position, cart);
+            slider.axis = Axis.X;
+            Player.Run(0.1f);
+            hinge.AddTorque(1);
+            slider.AddForce(10);
+            Player.Run(0.5f);
+            Assert.InRange(bob.transform.position.magnitude, 0.97f, 1.03f);
+            Assert.True(bob.transform.position.y < -0.5f);
+            Assert.True(hinge.GetAngleRate() > 1 && hinge.GetAngle() > 30);
+            Assert.InRange(slider.GetPosition(), 0.05f, 0.15f);
+        }
+
+        [Fact]
+        public void HingeStaysWithinItsStopsAndItsMotorTurnsAtItsSpeed()
+        {
+            var bob = Body(new Vector3(1, 0, 0));
+            var stopped = Joint<TFHinge>(Vector3.zero, bob);
+            stopped.axis = Axis.Z;
+            stopped.limot.lostop = -30;
+            stopped.limot.histop = 30;
+            var wheel = Body(new Vector3(0, 0, 5), false);
+            var powered = Joint<TFHinge>(wheel.transform.position, wheel);
+            powered.limot.vel = 2;
+            powered.limot.fmax = 10;
+            float low = 0;
+            for (int i = 0; i < 120; i++) { Player.Frame(); low = Mathf.Min(low, stopped.GetAngle()); }
+            Assert.InRange(low, -35f, -29f); // falls onto the low stop, past it by a step at most
+            Assert.InRange(stopped.GetAngle(), -31f, -29f);
+            Assert.InRange(powered.GetAngleRate(), 1.95f, 2.05f);
+        }
+
+        [Fact]
+        public void SliderStopsAtItsStops()
+        {
+            var cart = Body(Vector3.zero);
+            var slider = Joint<TFSlider>(Vector3.zero, cart);
+            slider.limot.lostop = -0.5f;
+            slider.limot.histop = 0.5f;
+            Player.Run(2);
+            Assert.InRange(slider.GetPosition(), -0.52f, -0.48f); // fell onto the low stop
+            slider.limot.vel = 1;
+            slider.limot.fmax = 50;
+            Player.Run(2);
+            Assert.InRange(slider.GetPosition(), 0.46f, 0.54f); // driven up onto the high stop
+        }
+
+        [Fact]
+        public void UniversalKeepsItsLimits()
+        {
+            var bob = Body(new Vector3(1, 0, 0));
+            var universal = Joint<TFUniversal>(Vector3.zero, bob);
+            foreach (var limot in new[] { universal.limot0, universal.limot1, universal.limot2 })
+            {
+                limot.lostop = -25;
+                limot.histop = 25;
+            }
+            float swing = 0;
+            for (int i = 0; i < 120; i++)
+            {
+                Player.Frame();
+                swing = Mathf.Max(swing, Mathf.Atan2(-bob.transform.position.y, bob.transform.position.x) * Mathf.Rad2Deg);
+            }
+            Assert.InRange(swing, 24f, 29f);
+            Assert.InRange(bob.transform.position.magnitude, 0.97f, 1.03f);
+        }
+
+        [Fact]
+        public void FixedJointHoldsItsPose()
+        {
+            var arm = Body(new Vector3(1, 0, 0));
+            Joint<TFBall>(Vector3.zero, arm);
+            var tip = Body(new Vector3(1.5f, 0, 0));
+            tip.transform.rotation = Quaternion.Euler(0, 30, 0);
+            Joint<TFFixed>(tip.transform.position, tip, arm);
+            Vector3 forward = arm.transform.InverseTransformDirection(tip.transform.forward);
+            Player.Run(1);
+            Assert.True(arm.transform.position.y < -0.5f); // the pair swung down
+            Assert.True((arm.transform.InverseTransformPoint(tip.transform.position) - new Vector3(0.5f, 0, 0)).magnitude < 0.02f);
+            Assert.True((arm.transform.InverseTransformDirection(tip.transform.forward) - forward).magnitude < 0.02f);
+        }
+
+        [Fact]
+        public void Hinge3HoldsItsSuspensionRow()
+        {
+            var chassis = Body(new Vector3(0, 1, 0), false);
+            var wheel = Body(new Vector3(1, 0.5f, 0));
+            var hinge3 = Joint<TFHinge3>(wheel.transform.position, chassis, wheel);
+            hinge3.susp_erp = 0.2f;
+            hinge3.susp_cfm = 1e-4f;
+            hinge3.susp_preload = 0.1f;
+            Player.Run(1);
+            // the wheel rides preload below its anchor along the chassis' up, under its own weight
+            Vector3 offset = chassis.transform.InverseTransformPoint(wheel.transform.position);
+            Assert.True((offset - new Vector3(1, -0.6f, 0)).magnitude < 0.02f);
+        }
+    }
+}
