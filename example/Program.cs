@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -13,27 +14,32 @@ using Object = UnityEngine.Object;
 static partial class Host
 {
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+    // The stand-in's Debug also writes to the console: that copy is dropped and the log is printed
+    // from Application.logMessageReceived.
+    static TextWriter Out;
 
     static void Main()
     {
+        Out = Console.Out;
+        Console.SetOut(TextWriter.Null);
         Application.logMessageReceived += (text, stack, type) =>
-            Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            Out.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? " " + stack.Split('\n')[0].Trim() : ""));
         SceneManager.sceneLoaded += (scene, mode) => Build(scene.name);
         bool echo = Console.IsInputRedirected;
-        Console.WriteLine("scenes: " + string.Join(", ", SceneManager.buildScenes) + "; type a command (quit to end)");
+        Out.WriteLine("scenes: " + string.Join(", ", SceneManager.buildScenes) + "; type a command (quit to end)");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
             line = line.Trim();
             if (line == "" || line.StartsWith("#")) continue;
-            if (echo) Console.WriteLine("> " + line);
+            if (echo) Out.WriteLine("> " + line);
             if (line == "quit") break;
             try { Command(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)); }
             catch (Exception e)
             {
                 // A script failing is logged and play goes on, as in Unity.
                 if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-                Console.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
+                Out.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
             }
         }
     }
@@ -43,7 +49,7 @@ static partial class Host
         string c = a[0];
         if (c == "scene" && a.Length == 2)
         {
-            if (Array.IndexOf(SceneManager.buildScenes, a[1]) < 0) { Console.WriteLine("no scene " + a[1]); return; }
+            if (Array.IndexOf(SceneManager.buildScenes, a[1]) < 0) { Out.WriteLine("no scene " + a[1]); return; }
             SceneManager.LoadScene(a[1]);
             Player.Frame();
         }
@@ -51,7 +57,7 @@ static partial class Host
         else if (c == "click" && a.Length == 2)
         {
             Button b = Touch<Button>(a[1]);
-            if (b != null && !b.interactable) Console.WriteLine("refused: " + a[1] + " is not interactable");
+            if (b != null && !b.interactable) Out.WriteLine("refused: " + a[1] + " is not interactable");
             else if (b != null) b.onClick.Invoke();
         }
         else if (c == "slide" && a.Length == 3)
@@ -62,7 +68,7 @@ static partial class Host
         else if (c == "move" && a.Length == 5)
         {
             GameObject go = Find(a[1]);
-            if (go == null) Console.WriteLine("no object " + a[1]);
+            if (go == null) Out.WriteLine("no object " + a[1]);
             else go.transform.position = new Vector3(Num(a[2]), Num(a[3]), Num(a[4]));
         }
         else if (c == "key" && (a.Length == 2 || a.Length == 3 && a[2] == "up")) Key(a[1], a.Length == 2);
@@ -76,17 +82,18 @@ static partial class Host
         else if (c == "show" && a.Length == 1) Show();
         else if (c == "show" && a.Length == 2) ShowObject(a[1]);
         else if (c == "prefs" && a.Length == 1) Prefs();
-        else Console.WriteLine("unknown command: " + string.Join(" ", a) + " (scene, click, slide, move, key, axis, mouse, run, call, set, show, prefs, quit)");
+        else Out.WriteLine("unknown command: " + string.Join(" ", a) + " (scene, click, slide, move, key, axis, mouse, run, call, set, show, prefs, quit)");
     }
 
     static float Num(string s) => float.Parse(s, Inv);
 
-    // Mouse0..Mouse2 are the mouse buttons, a KeyCode name a key, anything else a virtual button.
+    // Mouse0..Mouse2 are the mouse buttons; any other name is a virtual button (A, Start), and a key
+    // too when it names a KeyCode (UpArrow, LeftControl).
     static void Key(string name, bool held)
     {
-        if (name.Length == 6 && name.StartsWith("Mouse") && name[5] >= '0' && name[5] <= '2') Input.SetMouseButton(name[5] - '0', held);
-        else if (Enum.TryParse(name, out KeyCode k) && !int.TryParse(name, out _)) Input.SetKey(k, held);
-        else Input.SetButton(name, held);
+        if (name.Length == 6 && name.StartsWith("Mouse") && name[5] >= '0' && name[5] <= '2') { Input.SetMouseButton(name[5] - '0', held); return; }
+        if (Enum.TryParse(name, out KeyCode k) && !int.TryParse(name, out _)) Input.SetKey(k, held);
+        Input.SetButton(name, held);
     }
 
     // The UI component of a visible object; a hidden one can't be touched.
@@ -94,9 +101,9 @@ static partial class Host
     {
         GameObject go = Find(name);
         T c = go == null ? null : go.GetComponent<T>();
-        if (go == null) Console.WriteLine("no object " + name);
-        else if (c == null) Console.WriteLine(name + " has no " + typeof(T).Name);
-        else if (!go.activeInHierarchy) Console.WriteLine("refused: " + name + " is hidden");
+        if (go == null) Out.WriteLine("no object " + name);
+        else if (c == null) Out.WriteLine(name + " has no " + typeof(T).Name);
+        else if (!go.activeInHierarchy) Out.WriteLine("refused: " + name + " is hidden");
         else return c;
         return null;
     }
@@ -116,14 +123,14 @@ static partial class Host
     static void Member(bool set, string[] a)
     {
         GameObject go = Find(a[1]);
-        if (go == null) { Console.WriteLine("no object " + a[1]); return; }
+        if (go == null) { Out.WriteLine("no object " + a[1]); return; }
         foreach (MonoBehaviour m in go.GetComponents<MonoBehaviour>())
         {
             Type t = m.GetType();
             if (set && a.Length == 4 && t.GetField(a[2]) is FieldInfo f)
             {
                 f.SetValue(m, Parse(f.FieldType, a[3]));
-                Console.WriteLine(a[1] + "." + a[2] + " = " + Fmt(f.GetValue(m), 0));
+                Out.WriteLine(a[1] + "." + a[2] + " = " + Fmt(f.GetValue(m), 0));
                 return;
             }
             if (set) continue;
@@ -136,11 +143,11 @@ static partial class Host
                 for (int i = 0, k = 3; i < ps.Length; i++)
                     args[i] = ps[i].ParameterType == typeof(Vector3) ? new Vector3(Num(a[k++]), Num(a[k++]), Num(a[k++])) : Parse(ps[i].ParameterType, a[k++]);
                 object r = mi.Invoke(m, args);
-                if (mi.ReturnType != typeof(void)) Console.WriteLine(a[2] + " = " + Fmt(r, 0));
+                if (mi.ReturnType != typeof(void)) Out.WriteLine(a[2] + " = " + Fmt(r, 0));
                 return;
             }
         }
-        Console.WriteLine(a[1] + " has no script with " + (set ? "field " : "method ") + a[2] + " taking " + (a.Length - 3) + " value(s)");
+        Out.WriteLine(a[1] + " has no script with " + (set ? "field " : "method ") + a[2] + " taking " + (a.Length - 3) + " value(s)");
     }
 
     static object Parse(Type t, string s) =>
@@ -163,7 +170,7 @@ static partial class Host
         for (int i = first; i < built.Count; i++) if (built[i].on) built[i].go.SetActive(true);
         foreach (Action a in later) a();
         later.Clear();
-        Console.WriteLine("scene " + scene + " loaded");
+        Out.WriteLine("scene " + scene + " loaded");
     }
 
     static Vector3 V(float x, float y, float z) => new Vector3(x, y, z);

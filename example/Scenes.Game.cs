@@ -114,7 +114,7 @@ static partial class Host
             Btn("BackToMainMenu", s, gpc.BackToMainMenu);
         }
         // The junction slider, shown by a LevelFailed collision, with the path buttons; the
-        // indicator of level 3's junction points left.
+        // indicator of level 2's junction points left.
         gpc.LeftRightSlider = Sld("LeftRightSlider", hud, 0.5f, false);
         Btn("PathSelected0", gpc.LeftRightSlider.gameObject, () => gpc.PathSelected(0));
         Btn("PathSelected1", gpc.LeftRightSlider.gameObject, () => gpc.PathSelected(1));
@@ -199,14 +199,14 @@ static partial class Host
         Add<SpriteRenderer>(midPoint);
         Add<MidPoint>(midPoint).Distance = 30;
 
-        // The levels: 1 plain (Level1Handler), 2 traffic and tutorial, 3 junction and blast,
+        // The levels: 1 plain (Level1Handler), 2 junction and blast, 3 traffic and tutorial,
         // 4 slow-down event, 5 end animation, 6 start animation, 7 to 9 plain.
         gpc.Levels = new GameObject[9];
         gpc.LevelsInfoArray = new LevelInfo[9];
         for (int i = 0; i < 9; i++)
         {
             int n = i + 1;
-            float len = new[] { 50, 200, 140, 150, 80, 60, 100, 120, 140 }[i];
+            float len = new[] { 50, 140, 260, 150, 80, 60, 100, 120, 140 }[i];
             GameObject lv = Obj("Level" + n, null, default, false);
             var info = new LevelInfo
             {
@@ -219,7 +219,7 @@ static partial class Host
                 WrongPathContainer = new PathManager[0],
                 EnemyTrainPath = new PathManager[0],
             };
-            Vector3 end = i == 2 ? V(-10, 0, len) : V(0, 0, len);
+            Vector3 end = n == 2 ? V(-10, 0, len) : V(0, 0, len);
             GameObject dest = Obj("Destination" + n, lv, end);
             Box(dest, V(6, 4, 2), true);
             Add<Level1DestinationController>(dest);
@@ -227,22 +227,15 @@ static partial class Host
             GameObject point = Obj("MapPoint" + n, lv, end);
             Add<SpriteRenderer>(point);
             Add<MapPoint>(point).MapPointMidPoint = midPoint;
-            info.TrainPathContainer = new[] { Path("Path" + n, lv, V(0, 0, 10), V(0, 0, len)) };
+            if (n != 2) info.TrainPathContainer = new[] { Path("Path" + n, lv, V(0, 0, 10), V(0, 0, len)) };
             if (n == 1)
                 Add<Level1Handler>(Obj("Level1Handler", lv)).levelHandlerGameobject = Obj("Level1Objects", lv, default, false);
             if (n == 2)
             {
-                info.haveTrainInTraffic = true;
-                info.enemytrainstartpostion = Obj("EnemyStart2", lv, V(6, 0, len));
-                info.EnemyTrainPath = new[] { Path("EnemyPath2", lv, V(6, 0, len), V(6, 0, 0)) };
-                Tutorial(lv, gpc, reset);
-            }
-            if (n == 3)
-            {
                 // The junction at z 60: left to the station, right (wrong) into the blast.
-                info.TrainPathContainer = new[] { Path("Path3", lv, V(0, 0, 10), V(0, 0, 60)),
-                    Path("Path3Left", lv, V(-10, 0, 100), end) };
-                info.WrongPathContainer = new[] { Path("WrongPath3", lv, V(10, 0, 100), V(10, 0, len)) };
+                info.TrainPathContainer = new[] { Path("Path2", lv, V(0, 0, 10), V(0, 0, 60)),
+                    Path("Path2Left", lv, V(-10, 0, 100), end) };
+                info.WrongPathContainer = new[] { Path("WrongPath2", lv, V(10, 0, 100), V(10, 0, len)) };
                 GameObject signal = Obj("JunctionSignal", lv, V(0, 0, 50));
                 Box(signal, V(4, 4, 1), false);
                 Add<LevelFailed>(signal);
@@ -258,6 +251,13 @@ static partial class Host
                     Add<ParticleSystem>(fx);
                     Field(lfb, b, fx);
                 }
+            }
+            if (n == 3)
+            {
+                info.haveTrainInTraffic = true;
+                info.enemytrainstartpostion = Obj("EnemyStart3", lv, V(6, 0, len));
+                info.EnemyTrainPath = new[] { Path("EnemyPath3", lv, V(6, 0, len), V(6, 0, 0)) };
+                Tutorial(lv, reset);
             }
             if (n == 4)
             {
@@ -288,8 +288,8 @@ static partial class Host
         }
     }
 
-    // The tutorial of level 2: race, brake, cam and pause dialogs, each with its highlighted control.
-    static void Tutorial(GameObject lv, GameplayController gpc, GameObject reset)
+    // The tutorial of level 3: race, brake, cam and pause dialogs, each with its highlighted control.
+    static void Tutorial(GameObject lv, GameObject reset)
     {
         var dh = Add<levelDialougeHandler>(Obj("levelDialougeHandler", lv));
         dh.RaceDialouge = Obj("RaceDialouge", lv, default, false);

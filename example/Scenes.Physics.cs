@@ -49,7 +49,6 @@ static partial class Host
         ph.GetComponent<TFRayCollider>().length = 100;
         GameObject h = Obj("Hand", null, V(0, 3, -3));
         Box(h, V(1.5f, 1.5f, 1.5f), true);
-        Add<Rigidbody>(h).isKinematic = true;
         Add<Hand>(h).grabbed = Obj("Grabbed", h, V(0, 3, -3)).transform;
 
         // P1, P2: the ground, a box and a sphere, and bodies dropped on them.
@@ -61,16 +60,20 @@ static partial class Host
         BoxBody("Box2", null, V(0, 4, 0), Vector3.one);
         SphereBody("Sphere2", null, V(2.6f, 4, 0), 0.5f);
         SphereBody("Sphere3", null, V(0.1f, 6.5f, 0), 0.5f);
-        // P3: a body held up by the ray under it.
-        GameObject probe = BoxBody("RayProbe", null, V(5, 2, 0), V(0.5f, 0.5f, 0.5f));
-        GameObject ray = Obj("Ray", probe, V(5, 2, 0));
-        ray.transform.rotation = Quaternion.Euler(90, 0, 0);
-        Box(ray, V(0.1f, 0.1f, 3), false);
-        Add<LineRenderer>(ray);
-        Add<TFRayCollider>(ray).length = 1.5f;
-        // P4: a wheel lying flat and one dropped on it.
+        // P3: a body held up by the four rays under it.
+        GameObject probe = BoxBody("RayProbe", null, V(5, 2, -3), V(1, 0.3f, 1));
+        for (int i = 0; i < 4; i++)
+        {
+            GameObject ray = Obj("Ray" + i, probe, V(i < 2 ? 4.6f : 5.4f, 2, i % 2 == 0 ? -3.4f : -2.6f));
+            ray.transform.rotation = Quaternion.Euler(90, 0, 0);
+            Box(ray, V(0.1f, 0.1f, 3), false);
+            Add<LineRenderer>(ray);
+            Add<TFRayCollider>(ray).length = 1.5f;
+        }
+        // P4: a wheel lying flat, a wheel and a sphere dropped on it.
         Wheel("Wheel", V(-4, 1, 0));
         Wheel("Wheel2", V(-4, 2.5f, 0.3f));
+        SphereBody("WheelSphere", null, V(-4.4f, 4, 0), 0.3f);
 
         // P7: joints at their anchors.
         TFRigidbody bob = BoxBody("PendulumBob", null, V(10, 5, 0), V(0.4f, 0.4f, 0.4f)).GetComponent<TFRigidbody>();
@@ -100,7 +103,7 @@ static partial class Host
         susp.susp_cfm = 0.01f;
 
         // P8: a body whose mass sums its two colliders'; P9: scaled bodies baked by TFResetScale;
-        // P11: a body its testrbody spins.
+        // P11: a floating body its testrbody spins.
         GameObject compound = Obj("Compound", null, V(-8, 2, 0));
         BoxBody("CompoundBox", compound, V(-8.5f, 2, 0), Vector3.one, false);
         SphereBody("CompoundSphere", compound, V(-7.5f, 2, 0), 0.5f, false).GetComponent<TFMassBehaviour>().value = 3;
@@ -117,8 +120,9 @@ static partial class Host
         GameObject scaledSphere = SphereBody("ScaledSphere", null, V(-14, 2, 0), 0.5f);
         scaledSphere.transform.localScale = V(2, 2, 2);
         Add<TFResetScale>(scaledSphere);
-        GameObject spinner = BoxBody("Spinner", null, V(-6, 0.6f, 3), V(1, 0.2f, 1));
-        Add<testrbody>(spinner).torque = V(0, 0.2f, 0);
+        GameObject spinner = BoxBody("Spinner", null, V(-6, 3, 3), V(1, 0.2f, 1));
+        spinner.GetComponent<TFRigidbody>().noGravity = true;
+        Add<testrbody>(spinner).torque = V(0, 0.01f, 0);
 
         // P5: a terrain from a height map, flat then rising past x 10, and bodies on it.
         var map = new Texture2D(16, 16) { name = "HeightMap" };
@@ -126,7 +130,7 @@ static partial class Host
             for (int x = 0; x < 16; x++)
             {
                 float g = 0.25f + Mathf.Max(0, x - 10) * 0.1f;
-                map.SetPixel(x, y, new Color(g, g, g));
+                map.SetPixel(x, y, new Color(g, g, g, 1));
             }
         map.Apply();
         var terrainData = ScriptableObject.CreateInstance<TFTerrainData>();

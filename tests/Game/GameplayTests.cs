@@ -265,6 +265,7 @@ namespace Tests.Game
             Assert.False(Shown(gpc.SelectedLevel.LevelStartAnimation));
             Assert.True(Shown(gpc.levelObjectiveScreen));
             Assert.Equal(0f, Time.timeScale);
+            Assert.True(Shown(gpc.SelectedLevel.levelDisAbleObjects[0]));
             gpc.LevelEnableObjectsAfterCutScene();
             Assert.False(Shown(gpc.SelectedLevel.levelDisAbleObjects[0]));
 

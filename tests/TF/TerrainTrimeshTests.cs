@@ -21,7 +21,7 @@ public class TerrainTrimeshTests
             for (int x = 0; x < 16; x++)
             {
                 float g = 0.25f + Mathf.Max(0, x - 10) * 0.1f;
-                map.SetPixel(x, y, new Color(g, g, g));
+                map.SetPixel(x, y, new Color(g, g, g, 1));
             }
         map.Apply();
         var data = ScriptableObject.CreateInstance<TFTerrainData>();
@@ -105,7 +105,7 @@ public class TerrainTrimeshTests
     {
         Vector3 p = body.transform.position;
         Assert.InRange(p.y, expected.y - 0.05f, expected.y + 0.05f);
-        Assert.InRange(new Vector2(p.x - expected.x, p.z - expected.z).magnitude, 0, 0.2f);
+        Assert.InRange(new Vector3(p.x - expected.x, 0, p.z - expected.z).magnitude, 0, 0.2f);
         Assert.InRange(body.GetComponent<TFRigidbody>().velocities.current.linear.magnitude, 0, 0.05f);
     }
 }

@@ -102,7 +102,7 @@ namespace TF {
 				J.Array[s + 4].c = k * Vector3.Dot(q, r);
 			} else {
 				offs = transform.TransformDirection(offset);
-				r += offs;
+				r += offs + transform.position - node0.body.transform.position;
 				J.Array[s + 3].c = k * Vector3.Dot(p, r );
 				J.Array[s + 4].c = k * Vector3.Dot(q, r );
 			}

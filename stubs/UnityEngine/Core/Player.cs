@@ -47,6 +47,7 @@ namespace UnityEngine {
             GUI.BeginFrame();
             Debug.DrawLineCount = 0;
             SceneManager.Reset();
+            UnityEditor.AssetDatabase.Clear();
         }
     }
 
