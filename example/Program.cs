@@ -78,11 +78,12 @@ static partial class Host
             Input.SetMousePosition(new Vector3(Num(a[1]), Num(a[2]), 0));
             Input.SetMouseScrollDelta(new Vector2(0, a.Length == 4 ? Num(a[3]) : 0));
         }
+        else if (c == "focus" && a.Length == 2 && (a[1] == "on" || a[1] == "off")) Player.SetFocus(a[1] == "on");
         else if ((c == "call" || c == "set") && a.Length >= 3) Member(c == "set", a);
         else if (c == "show" && a.Length == 1) Show();
         else if (c == "show" && a.Length == 2) ShowObject(a[1]);
         else if (c == "prefs" && a.Length == 1) Prefs();
-        else Out.WriteLine("unknown command: " + string.Join(" ", a) + " (scene, click, slide, move, key, axis, mouse, run, call, set, show, prefs, quit)");
+        else Out.WriteLine("unknown command: " + string.Join(" ", a) + " (scene, click, slide, move, key, axis, mouse, focus, run, call, set, show, prefs, quit)");
     }
 
     static float Num(string s) => float.Parse(s, Inv);

@@ -10,7 +10,7 @@ static partial class Host
 {
     static void Physics()
     {
-        // The engine, TFGUI and the logo keep themselves across loads (Singleton).
+        // The engine and TFGUI keep themselves across loads (Singleton); the engine makes the logo.
         if (Object.FindObjectOfType<TFEngine>() == null)
         {
             var engine = Add<TFEngine>(Obj("TFEngine"));

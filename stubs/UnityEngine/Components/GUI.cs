@@ -13,7 +13,7 @@ namespace UnityEngine {
 
         public static void Label(Rect position, string text) => Record("Label", position, text);
         public static void Box(Rect position, string text) => Record("Box", position, text);
-        public static void DrawTexture(Rect position, Texture image) => Record("DrawTexture", position, image == null ? "" : image.name);
+        public static void DrawTexture(Rect position, Texture image) => Record("DrawTexture", position, image == null ? "" : !string.IsNullOrEmpty(image.name) ? image.name : image.GetType().Name + " " + image.width + "x" + image.height);
 
         static void Record(string call, Rect r, string text) =>
             Drawn.Add(string.Format(CultureInfo.InvariantCulture, "{0} ({1}, {2}, {3}, {4}) {5}", call, r.x, r.y, r.width, r.height, text));

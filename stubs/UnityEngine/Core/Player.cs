@@ -60,7 +60,9 @@ namespace UnityEngine {
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
         public static float time => (float)(inFixedStep ? fixedTimeValue : timeValue);
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => (float)realTime;
+        // Played frames' time plus the real time spent in this frame, so code can time its own work.
+        static readonly System.Diagnostics.Stopwatch inFrame = new System.Diagnostics.Stopwatch();
+        public static float realtimeSinceStartup => (float)(realTime + inFrame.Elapsed.TotalSeconds);
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1;
         public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -71,6 +73,7 @@ namespace UnityEngine {
             unscaledDeltaTime = Player.FrameTime;
             timeValue += frameDelta;
             realTime += Player.FrameTime;
+            inFrame.Restart();
             frameCount++;
         }
         internal static void Reset() {
