@@ -18,7 +18,7 @@ namespace Tests.Game
         static bool Advert() => Log.Any(l => l.StartsWith("Interstitial advert shown"));
 
         [Fact]
-        public void G5_start_sets_level_vehicle_snow_objective_timer_and_moves_the_train_on_its_path()
+        public void G5StartSetsLevelVehicleSnowObjectiveTimerAndMovesTheTrainOnItsPath()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             PlayerPrefs.SetInt("snowset", 1);
@@ -51,7 +51,7 @@ namespace Tests.Game
         [InlineData(1)]
         [InlineData(2)]
         [InlineData(3)]
-        public void Rule_each_vehicle_shows_only_its_own_slider_camera_rig_and_brake(int vehicle)
+        public void RuleEachVehicleShowsOnlyItsOwnSliderCameraRigAndBrake(int vehicle)
         {
             PlayerPrefs.SetInt("CurrentVehicle", vehicle);
             var gpc = Gameplay();
@@ -68,7 +68,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void Rule_the_timer_shows_whole_minutes_and_seconds_to_a_tenth()
+        public void RuleTheTimerShowsWholeMinutesAndSecondsToATenth()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay(125);
@@ -78,7 +78,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G6_the_timer_running_out_shows_the_failed_screen_with_an_advert()
+        public void G6TheTimerRunningOutShowsTheFailedScreenWithAnAdvert()
         {
             var gpc = Gameplay(1);
             gpc.DisableLevelObjectiveScreen();
@@ -91,7 +91,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G7_pause_resume_restart_and_main_menu()
+        public void G7PauseResumeRestartAndMainMenu()
         {
             var gpc = Gameplay();
             gpc.DisableLevelObjectiveScreen();
@@ -117,7 +117,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G8_the_train_on_its_path_reaches_the_destination_and_completes_the_level()
+        public void G8TheTrainOnItsPathReachesTheDestinationAndCompletesTheLevel()
         {
             PlayerPrefs.SetInt("Coins", 100);
             var gpc = Gameplay();
@@ -138,7 +138,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void Rule_coins_300_with_an_end_animation_which_neither_unlocks_nor_slows_time()
+        public void RuleCoins300WithAnEndAnimationWhichNeitherUnlocksNorSlowsTime()
         {
             PlayerPrefs.SetInt("Coins", 100);
             var gpc = Gameplay(60, levels => levels[0].haveEndAnimation = true);
@@ -152,7 +152,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void Rule_LevelLock_rises_only_on_the_highest_level_and_stops_at_8_as_does_the_next_level()
+        public void RuleLevelLockRisesOnlyOnTheHighestLevelAndStopsAt8AsDoesTheNextLevel()
         {
             var gpc = Gameplay();
             PlayerPrefs.SetInt("LevelLock", 5);
@@ -168,7 +168,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G9_junction_slider_indicators_path_choice_and_LevelFailed()
+        public void G9JunctionSliderIndicatorsPathChoiceAndLevelFailed()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay();
@@ -197,7 +197,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void Rule_the_junction_latch_takes_one_reading_per_path_until_2_s_after_it_starts()
+        public void RuleTheJunctionLatchTakesOneReadingPerPathUntil2SAfterItStarts()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay();
@@ -218,7 +218,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G10_a_train_in_the_blast_trigger_sets_off_the_blasts_stops_its_sound_then_fails()
+        public void G10ATrainInTheBlastTriggerSetsOffTheBlastsStopsItsSoundThenFails()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay();
@@ -242,7 +242,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G11_camera_views_cycle_outer_inner_public_rotating_with_one_shared_index()
+        public void G11CameraViewsCycleOuterInnerPublicRotatingWithOneSharedIndex()
         {
             var gpc = Gameplay();
             GameObject[] views = { gpc.cameouter, gpc.cameinner, gpc.cameinnerpublic, gpc.camrotatetrain };
@@ -256,7 +256,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G12_start_animation_cut_scene_handbrake_and_reset()
+        public void G12StartAnimationCutSceneHandbrakeAndReset()
         {
             var gpc = Gameplay(60, levels => levels[0].havestartAnimation = true);
             Assert.True(Shown(gpc.SelectedLevel.LevelStartAnimation));
@@ -279,7 +279,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G13_level4_event_shows_slow_down_then_traffic_and_level1_handler_turns_its_object_on()
+        public void G13Level4EventShowsSlowDownThenTrafficAndLevel1HandlerTurnsItsObjectOn()
         {
             var ev = Box("Level4Event", Vector3.zero, true).AddComponent<Level4EventHandler>();
             ev.slowDownTextFlag = true;
@@ -299,7 +299,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G14_tutorial_dialogs_follow_each_other_5_s_after_each_dismissal()
+        public void G14TutorialDialogsFollowEachOther5SAfterEachDismissal()
         {
             GameObject root = Obj("levelDialougeHandler", default, false);
             var t = root.AddComponent<levelDialougeHandler>();
@@ -332,7 +332,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G15_radar_follows_from_above_and_map_point_marker_shows_by_distance()
+        public void G15RadarFollowsFromAboveAndMapPointMarkerShowsByDistance()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay(60, levels => levels[1].levelNo = 3);
@@ -366,7 +366,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G16_machine_joint_button_while_a_CAR_is_inside_and_the_cutter_toggles()
+        public void G16MachineJointButtonWhileACARIsInsideAndTheCutterToggles()
         {
             var machine = Box("Machine", Vector3.zero, true).AddComponent<MachinesHandler>();
             machine.JointButton = Add<UnityEngine.UI.Button>("JointUnjointbtn", false);

@@ -54,7 +54,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G1_menu_panels_switch_with_a_click_sound_that_survives_scene_loads()
+        public void G1MenuPanelsSwitchWithAClickSoundThatSurvivesSceneLoads()
         {
             var lsc = Menu(2);
             AudioSource audio = Object.FindObjectOfType<MainMenuSoundManager>().audio;
@@ -80,7 +80,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G2_locks_below_LevelLock_are_hidden_and_only_unlocked_levels_load()
+        public void G2LocksBelowLevelLockAreHiddenAndOnlyUnlockedLevelsLoad()
         {
             PlayerPrefs.SetInt("LevelLock", 3);
             var lsc = Menu(5);
@@ -96,7 +96,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G3_a_paid_purchase_unlocks_every_level_now_and_on_every_menu_load()
+        public void G3APaidPurchaseUnlocksEveryLevelNowAndOnEveryMenuLoad()
         {
             Billing.SetPaid(true);
             var lsc = Menu(3);
@@ -114,7 +114,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void Rule_an_unpaid_purchase_leaves_every_level_locked()
+        public void RuleAnUnpaidPurchaseLeavesEveryLevelLocked()
         {
             var lsc = Menu(3);
             lsc.unlockAllLevels();
@@ -126,7 +126,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G4_vehicle_selection_moves_the_camera_shows_prices_and_buys_with_enough_coins()
+        public void G4VehicleSelectionMovesTheCameraShowsPricesAndBuysWithEnoughCoins()
         {
             PlayerPrefs.SetInt("Coins", 500);
             Load("vehicleselection");
@@ -179,7 +179,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G17_showAdds_shows_an_interstitial_each_time()
+        public void G17ShowAddsShowsAnInterstitialEachTime()
         {
             var ads = Add<AdsCallingManager>("Ads");
             Log.Clear();
