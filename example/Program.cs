@@ -42,6 +42,7 @@ static partial class Host
                 Out.WriteLine("exception: " + e.GetType().Name + ": " + e.Message);
             }
         }
+        Application.Quit();
     }
 
     static void Command(string[] a)

@@ -14,6 +14,8 @@ namespace UnityEngine {
         public static void LoadLevel(string name) => SceneManager.LoadScene(name);
         public static void LoadLevel(int index) => SceneManager.LoadScene(index);
         public static int loadedLevel => SceneManager.GetActiveScene().buildIndex;
+        // The player quits: scripts get OnApplicationQuit (the host calls it when its input ends).
+        public static void Quit() => MonoBehaviour.Broadcast("OnApplicationQuit", null, false);
         internal static void Log(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
     }
 
