@@ -146,6 +146,7 @@ namespace Tests.TF
             var wheel = Wheel(new Vector3(0, 1.5f, 0));
             Player.Run(3);
             Near(new Vector3(0, 0.6f, 0), wheel.transform.position, 0.03f);
+            Assert.Equal(2 * Mathf.PI * Mathf.PI * 0.5f * 0.1f * 0.1f, wheel.GetComponent<TFRigidbody>().mass.mass, 5); // density 1 times a torus's volume
             Mesh mesh = wheel.GetComponent<MeshFilter>().sharedMesh;
             Assert.Equal(40 * 20, mesh.vertexCount);
             Assert.Equal(40 * 20 * 6, mesh.triangles.Length);

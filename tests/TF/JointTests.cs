@@ -62,6 +62,17 @@ namespace Tests.TF
             Assert.InRange(low, -35f, -29f); // falls onto the low stop, past it by a step at most
             Assert.InRange(stopped.GetAngle(), -32.5f, -29f); // rests on it
             Assert.InRange(powered.GetAngleRate(), 1.95f, 2.05f);
+            var arm = Body(new Vector3(0, 0, -5), false);
+            var pressed = Joint<TFHinge>(arm.transform.position, arm);
+            pressed.limot.vel = 2;
+            pressed.limot.fmax = 10;
+            pressed.limot.histop = 45;
+            Player.Run(1);
+            for (int i = 0; i < 5; i++, Player.Frame()) // its motor drives it into its stop, where it rests
+            {
+                Assert.InRange(pressed.GetAngle(), 44.9f, 45.5f);
+                Assert.InRange(pressed.GetAngleRate(), -0.05f, 0.05f);
+            }
         }
 
         [Fact]

@@ -78,8 +78,9 @@ namespace TF
             }
             J.Array[i].cfm = joint.cfm;
 
-            // At a stop the row only pushes back out, correcting the error (degrees when rotational)
-            // with the joint's erp, unless the motor pulls away from it faster.
+            // At a stop the row pushes back out, correcting the error (degrees when rotational)
+            // with the joint's erp, unless the motor pulls away from it faster; a motor that does
+            // not keeps pushing into the stop with up to fmax while the row holds the axis there.
             float c = stop == 0 ? 0 : -TFJoint.Constraint.fps * joint.erp * (rotational ? limit_err * Mathf.PI / 180f : limit_err);
             if (stop == 0 || (fmax > 0 && (stop == 1 ? vel > c : vel < c)))
             {
@@ -91,8 +92,8 @@ namespace TF
             else
             {
                 J.Array[i].c = c;
-                J.Array[i].lo = stop == 1 ? 0 : float.MinValue;
-                J.Array[i].hi = stop == 1 ? float.MaxValue : 0;
+                J.Array[i].lo = stop == 1 ? -Mathf.Max(fmax, 0) : float.MinValue;
+                J.Array[i].hi = stop == 1 ? float.MaxValue : Mathf.Max(fmax, 0);
             }
             return 1;
         }

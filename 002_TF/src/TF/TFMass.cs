@@ -163,7 +163,7 @@ namespace TF
 		public void SetTorus(float density, int direction, float r, float s)
 		{
 			// This is the torus volume pi*s^2 * 2*pi*r times density.
-			SetTorusTotal(Mathf.PI * s * s * (2f * Mathf.PI * r * r ) * density, direction, r, s);
+			SetTorusTotal(Mathf.PI * s * s * (2f * Mathf.PI * r ) * density, direction, r, s);
 		}
 
 		public void SetSphereTotal(float total_mass, float radius)
