@@ -51,7 +51,9 @@ static partial class Host
         if (c == "scene" && a.Length == 2)
         {
             if (Array.IndexOf(SceneManager.buildScenes, a[1]) < 0) { Out.WriteLine("no scene " + a[1]); return; }
+            // The load happens at the end of a frame; the scene is first seen after its own first frame.
             SceneManager.LoadScene(a[1]);
+            Player.Frame();
             Player.Frame();
         }
         else if (c == "run" && a.Length == 2) Player.Run(Num(a[1]));
@@ -169,7 +171,10 @@ static partial class Host
         else if (scene == "vehicleselection") VehicleSelection();
         else if (scene == "Gameplay") Gameplay();
         else if (scene == "Physics") Physics();
-        for (int i = first; i < built.Count; i++) if (built[i].on) built[i].go.SetActive(true);
+        // Children take their own active flag first, then the roots are switched on in build order,
+        // so every object the scene holds active is active before any Awake runs.
+        foreach (bool roots in new[] { false, true })
+            for (int i = first; i < built.Count; i++) if (built[i].on && (built[i].go.transform.parent == null) == roots) built[i].go.SetActive(true);
         foreach (Action a in later) a();
         later.Clear();
         Out.WriteLine("scene " + scene + " loaded");

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UnityStandardAssets.Utility;
-using Object = UnityEngine.Object;
 
 static partial class Host
 {
@@ -12,16 +11,12 @@ static partial class Host
 
     static void MainMenu()
     {
-        // The sound object keeps itself across loads: a second one is not made.
-        var sm = Object.FindObjectOfType<MainMenuSoundManager>();
-        if (sm == null)
-        {
-            GameObject s = Obj("MainMenuSoundManager");
-            AudioSource src = Add<AudioSource>(s);
-            sm = Add<MainMenuSoundManager>(s);
-            sm.audio = src;
-            sm.ButtonClick = new AudioClip { name = "ButtonClick" };
-        }
+        // The scene holds the sound object on every load; each copy keeps itself across loads.
+        GameObject s = Obj("MainMenuSoundManager");
+        AudioSource src = Add<AudioSource>(s);
+        var sm = Add<MainMenuSoundManager>(s);
+        sm.audio = src;
+        sm.ButtonClick = new AudioClip { name = "ButtonClick" };
         Add<AdsCallingManager>(Obj("AdsCallingManager"));
         var lsc = Add<levelSelectionController>(Obj("levelSelectionController"));
         GameObject canvas = Obj("Canvas");

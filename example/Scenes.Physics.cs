@@ -88,6 +88,8 @@ static partial class Host
         motor.limot.lostop = -45;
         motor.limot.histop = 45;
         TFSlider slider = Joint<TFSlider>("SliderJoint", V(15, 3, 0), BoxBody("SliderBody", null, V(15, 3, 0), V(0.5f, 0.5f, 0.5f)).GetComponent<TFRigidbody>());
+        slider.limot.vel = 0.5f;
+        slider.limot.fmax = 10;
         slider.limot.lostop = -1;
         slider.limot.histop = 1;
         Joint<TFBall>("BallJoint", V(18, 5, 0), BoxBody("BallBody", null, V(18, 4, 1), V(0.4f, 0.4f, 0.4f)).GetComponent<TFRigidbody>());
@@ -124,7 +126,8 @@ static partial class Host
         spinner.GetComponent<TFRigidbody>().noGravity = true;
         Add<testrbody>(spinner).torque = V(0, 0.01f, 0);
 
-        // P5: a terrain from a height map, flat then rising past x 10, and bodies on it.
+        // P5: a terrain from a height map, flat then rising past x 10, and bodies on it; P9: scaled, and
+        // TFResetScale bakes the scale into it (the terrain collider logs that it has one).
         var map = new Texture2D(16, 16) { name = "HeightMap" };
         for (int y = 0; y < 16; y++)
             for (int x = 0; x < 16; x++)
@@ -141,13 +144,15 @@ static partial class Host
         terrainData.CreateFromTexture(true, new TFUtilsEditor());
         GameObject terrain = Obj("Terrain", null, V(20, 0, 10));
         Box(terrain, V(18, 10, 18), false).center = V(8, 0, 8);
+        terrain.transform.localScale = V(1.5f, 1, 1.5f);
         Add<TFTerrainCollider>(terrain).terrainData = terrainData;
         Add<TFResetScale>(terrain);
         BoxBody("TerrainBox", null, V(23, 3, 13), Vector3.one);
         SphereBody("TerrainSphere", null, V(28, 3, 14), 0.5f);
         Wheel("TerrainWheel", V(25, 3, 20));
 
-        // P6: a trimesh from a mesh (a ramp of 8 x 8 quads, three vertices a triangle) and bodies on it.
+        // P6: a trimesh from a mesh (8 x 8 quads, three vertices a triangle, flat then rising past x 8)
+        // and bodies on it; P9: scaled, and TFResetScale bakes the scale into it.
         var verts = new List<Vector3>();
         var tris = new List<int>();
         for (int z = 0; z < 8; z++)
@@ -155,7 +160,7 @@ static partial class Host
                 foreach (var (dx, dz) in new[] { (0, 0), (0, 1), (1, 0), (1, 0), (0, 1), (1, 1) })
                 {
                     tris.Add(verts.Count);
-                    verts.Add(V(2 * (x + dx), 0.5f + 0.1f * (x + dx), 2 * (z + dz)));
+                    verts.Add(V(2 * (x + dx), 0.5f + 0.1f * Mathf.Max(0, x + dx - 4), 2 * (z + dz)));
                 }
         var mesh = new Mesh { name = "Ramp", vertices = verts.ToArray(), triangles = tris.ToArray() };
         var trimeshData = ScriptableObject.CreateInstance<TFTrimeshData>();
@@ -164,6 +169,7 @@ static partial class Host
         trimeshData.CreateFromMesh(new TFUtilsEditor());
         GameObject trimesh = Obj("Trimesh", null, V(-30, 0, 10));
         Box(trimesh, V(18, 10, 18), false).center = V(8, 0, 8);
+        trimesh.transform.localScale = V(1.5f, 2, 1.5f);
         Add<MeshFilter>(trimesh).sharedMesh = mesh;
         Add<TFTrimeshCollider>(trimesh).trimeshData = trimeshData;
         Add<TFResetScale>(trimesh);
