@@ -126,8 +126,8 @@ static partial class Host
         spinner.GetComponent<TFRigidbody>().noGravity = true;
         Add<testrbody>(spinner).torque = V(0, 0.01f, 0);
 
-        // P5: a terrain from a height map, flat then rising past x 10, and bodies on it; P9: scaled, and
-        // TFResetScale bakes the scale into it (the terrain collider logs that it has one).
+        // P5: a terrain from a height map, flat then rising past x 10, and bodies on it; at unit scale, as
+        // the terrain collider takes none, and its trigger box within the height data (1.5..13.5 of 0..15).
         var map = new Texture2D(16, 16) { name = "HeightMap" };
         for (int y = 0; y < 16; y++)
             for (int x = 0; x < 16; x++)
@@ -143,8 +143,7 @@ static partial class Host
         terrainData.verticalScale = 2;
         terrainData.CreateFromTexture(true, new TFUtilsEditor());
         GameObject terrain = Obj("Terrain", null, V(20, 0, 10));
-        Box(terrain, V(18, 10, 18), false).center = V(8, 0, 8);
-        terrain.transform.localScale = V(1.5f, 1, 1.5f);
+        Box(terrain, V(12, 10, 12), false).center = V(7.5f, 0, 7.5f);
         Add<TFTerrainCollider>(terrain).terrainData = terrainData;
         Add<TFResetScale>(terrain);
         BoxBody("TerrainBox", null, V(23, 3, 13), Vector3.one);
