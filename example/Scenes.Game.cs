@@ -11,7 +11,7 @@ static partial class Host
 
     static void MainMenu()
     {
-        // The scene holds the sound object on every load; each copy keeps itself across loads.
+        // The scene holds the sound object on every load; the copy kept from the last load gives way to it.
         GameObject s = Obj("MainMenuSoundManager");
         AudioSource src = Add<AudioSource>(s);
         var sm = Add<MainMenuSoundManager>(s);

@@ -126,6 +126,9 @@ public class GameplayController : MonoBehaviour
         }
         if (currentTimeRemaning <= 0)
         {
+            // The failed screen, once shown, stays until a restart or the main menu reloads the
+            // scene, so the time-out shows it and its advert only once.
+            if (levelFailedScreen.activeSelf) return;
             Debug.Log("currentTime is" + currentTimeRemaning);
             ShowLevelFailedScreen();
         }
@@ -525,7 +528,6 @@ public class GameplayController : MonoBehaviour
     //func to show level complete
     public void ShowLevelCompelteWithoutEndAnimation()
     {
-        PlayerPrefs.SetInt("Coins", PlayerPrefs.GetInt("Coins") + 300);
         Debug.Log("level complete form gpc");
         Debug.Log("in level compelte Screen");
         levelCompleteScreen.gameObject.SetActive(true);
@@ -656,7 +658,7 @@ public class GameplayController : MonoBehaviour
     public void ResetPlayer()
     {
         SelectedCar.transform.position = new Vector3(SelectedCar.transform.position.x, SelectedCar.transform.position.y + 5, SelectedCar.transform.position.z);
-        SelectedCar.transform.rotation = new Quaternion(0, SelectedCar.transform.rotation.y, 0, 0);
+        SelectedCar.transform.rotation = Quaternion.Euler(0, SelectedCar.transform.eulerAngles.y, 0);
     }
 
     public void LevelEnableObjectsAfterCutScene()

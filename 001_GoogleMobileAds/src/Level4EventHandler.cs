@@ -22,10 +22,11 @@ public class Level4EventHandler : MonoBehaviour
     }
     private void OnTriggerEnter(Collider obj)
     {
-        // Any collider entering starts this, not only the train; the flag is never cleared here,
-        // so every entry starts it again.
+        // Any collider entering starts this, not only the train; the flag is cleared here, so
+        // only the first entry starts it.
         if(slowDownTextFlag)
         {
+            slowDownTextFlag = false;
             SlowDownText.gameObject.SetActive(true);
             Invoke("hideText",2f);
         }

@@ -25,7 +25,7 @@ public class LevelFailedWithBlast : MonoBehaviour
     }
 
     /// <summary>
-    /// The trigger path stops the running-train sound; the collision path leaves it playing.
+    /// Both the trigger and the collision path stop the running-train sound.
     /// </summary>
     private void OnTriggerEnter(Collider obj)
     {
@@ -50,6 +50,7 @@ public class LevelFailedWithBlast : MonoBehaviour
         Debug.Log("going to call" + obj.gameObject.name);
         if(obj.gameObject.CompareTag("Train"))
         {
+            sm.TrainRunningStop();
             blastPartical.gameObject.SetActive(true);
             blaststeam.gameObject.SetActive(true);
             blastred.gameObject.SetActive(true);

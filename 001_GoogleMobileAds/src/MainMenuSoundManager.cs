@@ -8,7 +8,10 @@ public class MainMenuSoundManager : MonoBehaviour
     void Start()
     {
         audio = GetComponent<AudioSource>();
-        // Kept across scene loads so button clicks still play while scenes change.
+        // Kept across scene loads so button clicks still play while scenes change. The copy kept
+        // from an earlier load gives way to this scene's own, which its buttons call.
+        foreach (MainMenuSoundManager other in FindObjectsOfType<MainMenuSoundManager>())
+            if (other != this) Destroy(other.gameObject);
         DontDestroyOnLoad(gameObject);
     }
 

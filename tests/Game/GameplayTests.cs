@@ -87,7 +87,7 @@ namespace Tests.Game
             Player.Run(1);
             Assert.True(Shown(gpc.levelFailedScreen));
             Assert.Equal(0.001f, Time.timeScale);
-            Assert.True(Advert());
+            Assert.Single(Log, l => l.StartsWith("Interstitial advert shown"));
         }
 
         [Fact]
@@ -126,7 +126,7 @@ namespace Tests.Game
             Assert.False(Shown(gpc.levelCompleteScreen));
             Player.Run(1);
             Assert.True(Shown(gpc.levelCompleteScreen) && Advert());
-            Assert.Equal(700, PlayerPrefs.GetInt("Coins"));
+            Assert.Equal(400, PlayerPrefs.GetInt("Coins"));
             Assert.Equal(1, PlayerPrefs.GetInt("LevelLock"));
             Assert.Equal(0.001f, Time.timeScale);
             Assert.False(Shown(gpc.Levels[0].transform.GetChild(0).gameObject));
@@ -273,9 +273,11 @@ namespace Tests.Game
             gpc.SetSliderValueZeroDueToHandBrake();
             Assert.Equal(0f, gpc.Speedslider.value);
             gpc.SelectedCar = Obj("Car", new Vector3(1, 2, 3));
-            gpc.SelectedCar.transform.rotation = Quaternion.Euler(0, 90, 0);
+            gpc.SelectedCar.transform.rotation = Quaternion.Euler(30, 90, 20);
             gpc.ResetPlayer();
             Assert.Equal(new Vector3(1, 7, 3), gpc.SelectedCar.transform.position);
+            Transform car = gpc.SelectedCar.transform; // upright, its heading kept
+            Assert.True((car.up - Vector3.up).magnitude < 1e-3f && (car.forward - Vector3.right).magnitude < 1e-3f);
         }
 
         [Fact]

@@ -78,7 +78,7 @@ namespace UnityStandardAssets.Utility
 
             // Offset follows the damped heading; with distance 1 and heading 0 the camera sits 1
             // unit toward negative z on the x-z plane.
-            transform.position -= currentRotation * Vector3.forward * distance;
+            transform.position -= Quaternion.Euler(0, currentRotationAngle, 0) * Vector3.forward * distance;
 
 
             // Set the height of the camera
