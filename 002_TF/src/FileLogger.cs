@@ -48,7 +48,7 @@ public class FileLogger : MonoBehaviour {
 
 		string log = DateTime.Now.ToString("hh:mm:ss")
 			+ " " + Time.frameCount.ToString("D6")
-				+ " " + TFEngine.Instance.EngineTime.ToString("D6")
+				+ " " + (TFEngine.Instance != null ? TFEngine.Instance.EngineTime : 0).ToString("D6")
 				+ " " + Time.deltaTime.ToString("G5")
 				+ " " + Time.fixedDeltaTime.ToString("G5")
 				+ " " + type.ToString()

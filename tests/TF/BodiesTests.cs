@@ -99,6 +99,22 @@ namespace Tests.TF
             Assert.InRange(box.transform.position.y, 0.45f, 0.52f);
         }
 
+        // P1: with AxisDependant, mu2 alone brakes the second friction direction (z on the ground)
+        [Fact]
+        public void SecondFrictionDirectionAloneStopsOnlyItsOwnMotion()
+        {
+            var surface = TFScene.Engine().GetComponent<TFSurfaceParameters>();
+            surface.mode |= TFSurfaceParameters.Mode.AxisDependant;
+            surface.mu2 = 5;
+            TFScene.Ground();
+            var box = TFScene.Box(new Vector3(0, 0.5f, 0), Vector3.one);
+            box.GetComponent<TFRigidbody>().velocities.current.linear = new Vector3(4, 0, 4);
+            Player.Run(2);
+            Assert.InRange(box.transform.position.z, 0.5f, 2.5f);
+            Assert.InRange(box.transform.position.x, 7.5f, 8.5f);
+            Assert.InRange(box.transform.position.y, 0.45f, 0.52f);
+        }
+
         // P2
         [Fact]
         public void BodiesComeToRestOnEachOther()
@@ -117,7 +133,7 @@ namespace Tests.TF
             Near(new Vector3(6, 1.5f, 0), sphereOnBox.transform.position, 0.05f);
         }
 
-        // P3: the ray's contact is where it enters, the normal faces back to its origin
+        // P3: the ray's contact is where it enters, the normal faces back to its origin, the depth is what lies beyond
         [Fact]
         public void RayHitsBoxPlaneAndSphere()
         {
@@ -132,6 +148,7 @@ namespace Tests.TF
                 Assert.Single(c);
                 Near(new Vector3(0, y, 0), c[0].pos);
                 Near(Vector3.up, c[0].normal);
+                Assert.Equal(5 - (3 - y), c[0].depth, 4); // the length past the hit
             }
             ray.length = 1;
             Assert.Empty(Collide(ray, sphere));
@@ -291,6 +308,17 @@ namespace Tests.TF
             Near(Vector3.zero, m.cog);
             Assert.Equal(17 + 1.6f + 36, m.I[0, 0], 3);
             Assert.Equal(13 + 1.6f, m.I[2, 2], 3);
+
+            var body = new GameObject("Body").AddComponent<Rigidbody>();
+            body.inertiaTensor = new Vector3(1, 2, 3);
+            body.inertiaTensorRotation = Quaternion.Euler(0, 90, 0);
+            body.centerOfMass = new Vector3(0, 1, 0);
+            m.SetFromRigidBody(body);
+            Assert.Equal(3, m.I[0, 0], 4);
+            Assert.Equal(2, m.I[1, 1], 4);
+            Assert.Equal(1, m.I[2, 2], 4);
+            Assert.Equal(0, m.I[0, 2], 4);
+            Assert.Equal(0, m.I[1, 3], 4);
         }
 
         // P9
@@ -415,6 +443,26 @@ namespace Tests.TF
             float turned = bodies[3].transform.eulerAngles.y - 90;
             float expected = dw * 0.02f * engine.EngineTime * Mathf.Rad2Deg;
             Assert.InRange(turned, expected * 0.97f, expected * 1.03f);
+        }
+
+        // Rule: the quaternion and matrix helpers change the value they are called on
+        [Fact]
+        public void QuaternionAndMatrixHelpersChangeTheirOwnValue()
+        {
+            var q = new Quaternion(0, 0, 0, 2);
+            q.Normalize();
+            Assert.Equal(1f, q.w);
+            q.MultiplyAdd(new Quaternion(1, 0, 0, 0), 0.5f);
+            Assert.Equal(0.5f, q.x);
+            q.invert_xyz();
+            Assert.Equal(-0.5f, q.x);
+            q.set_xyz(new Vector3(1, 2, 3));
+            Near(new Vector3(1, 2, 3), q.xyz());
+            Matrix4x4 R = Matrix4x4.identity;
+            R.dRFrom2Axes(new Vector3(0, 2, 0), new Vector3(1, 1, 0));
+            Near(Vector3.up, R.GetColumn3(0));
+            Near(Vector3.right, R.GetColumn3(1));
+            Near(new Vector3(0, 0, -1), R.GetColumn3(2));
         }
 
         // P11: testrbody

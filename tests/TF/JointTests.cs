@@ -33,7 +33,7 @@ namespace Tests.TF
             var wheel = Body(new Vector3(0, 0, 5), false);
             var hinge = Joint<TFHinge>(wheel.transform.position, wheel);
             var cart = Body(new Vector3(5, 0, 0), false);
-            var slider = Joint<TFSlider>(cart.transform.position, cart);
+            var slider = Joint<TFSlider>(cart.transform.position + Vector3.up, cart); // anchored off its body
             slider.axis = Axis.X;
             Player.Run(0.1f);
             hinge.AddTorque(0.005f); // about 2 rad/s on this 8 g box
@@ -43,6 +43,18 @@ namespace Tests.TF
             Assert.True(bob.transform.position.y < -0.5f);
             Assert.True(hinge.GetAngleRate() > 1 && hinge.GetAngle() > 30);
             Assert.InRange(slider.GetPosition(), 0.05f, 0.15f);
+            Assert.InRange(cart.transform.position.y, -0.01f, 0.01f); // still on its slide line
+        }
+
+        [Fact]
+        public void FeedbackGivesTheForceTheJointPutsOnItsBody()
+        {
+            var bob = Body(new Vector3(0, -1, 0));
+            var ball = Joint<TFBall>(Vector3.zero, bob);
+            ball.feedback = new TFJoint.JointFeedback();
+            Player.Run(0.5f);
+            float weight = bob.mass.mass * -TFEngine.Instance.Gravity.y;
+            Assert.True((ball.feedback.f1 - new Vector3(0, weight, 0)).magnitude < weight * 0.01f, ball.feedback.f1.ToString());
         }
 
         [Fact]
@@ -101,12 +113,33 @@ namespace Tests.TF
                 limot.lostop = -25;
                 limot.histop = 25;
             }
+            var free = Body(new Vector3(0, 0, 5), false);
+            var motor = Joint<TFUniversal>(free.transform.position, free);
+            motor.ball = false; // its motor row is its only row
+            motor.limot0.vel = 2;
+            motor.limot0.fmax = 10;
             System.Func<float> swing = () => Mathf.Atan2(-bob.transform.position.y, bob.transform.position.x) * Mathf.Rad2Deg;
             float most = 0;
             for (int i = 0; i < 120; i++) { Player.Frame(); most = Mathf.Max(most, swing()); }
             Assert.InRange(most, 24f, 32f); // past the stop by about the step that hit it
             Assert.InRange(swing(), 24f, 27.5f);
             Assert.InRange(bob.transform.position.magnitude, 0.97f, 1.03f);
+            Assert.InRange(Vector3.Dot(free.velocities.current.angular, free.transform.up), 1.95f, 2.05f);
+        }
+
+        [Fact] // each axis is measured on what the larger angles before it left of the relative rotation
+        public void UniversalSplitsATurnAmongItsNonPerpendicularAxes()
+        {
+            var body = Body(Vector3.zero, false);
+            var universal = Joint<TFUniversal>(Vector3.zero, body);
+            var limots = new[] { universal.limot0, universal.limot1, universal.limot2 };
+            foreach (var limot in limots) limot.lostop = limot.histop = 0; // so each angle shows as its limit_err
+            Player.Run(0.1f);
+            body.transform.rotation = Quaternion.Euler(20, 0, 30); // axis 0, the body's up, leans 60 degrees off axis 1, world x
+            var info = new TFJoint.Info1();
+            universal.getInfo1(ref info);
+            float[] expected = { 4.534f, 19.539f, -29.692f };
+            for (int i = 0; i < 3; i++) Assert.Equal(expected[i], limots[i].limit_err, 2);
         }
 
         [Fact]
@@ -118,6 +151,9 @@ namespace Tests.TF
             tip.transform.rotation = Quaternion.Euler(0, 30, 0);
             Joint<TFFixed>(tip.transform.position, tip, arm);
             Vector3 forward = arm.transform.InverseTransformDirection(tip.transform.forward);
+            Player.Run(0.1f);
+            Quaternion q = tip.transform.rotation * Quaternion.Euler(0, 5, 0); // turned 5 degrees off its pose, written with w < 0
+            tip.transform.rotation = new Quaternion(-q.x, -q.y, -q.z, -q.w);
             Player.Run(0.5f);
             Assert.True(arm.transform.position.y < -0.5f); // the pair swung down
             Assert.True((arm.transform.InverseTransformPoint(tip.transform.position) - new Vector3(0.5f, 0, 0)).magnitude < 0.02f);

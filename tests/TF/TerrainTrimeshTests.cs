@@ -48,7 +48,6 @@ public class TerrainTrimeshTests
             }
         var data = ScriptableObject.CreateInstance<TFTrimeshData>();
         data.mesh = new Mesh { vertices = vertices.ToArray(), triangles = triangles.ToArray() };
-        data.modifyMeshColor = false; // one colour a triangle would not match the shared vertices
         data.CreateFromMesh(new TFUtilsEditor());
         return data;
     }
@@ -67,6 +66,7 @@ public class TerrainTrimeshTests
     {
         var data = TrimeshData();
         Assert.Equal(128, data.triangles.Length);
+        Assert.Equal(81, data.mesh.colors32.Length); // one colour a vertex
         List<int> touched = data.GetTouchedPrimitives(new Bounds(new Vector3(5, 0.5f, 5), Vector3.one));
         Assert.Contains(36, touched); // quad (2, 2) holds (5, 5)
         Assert.InRange(touched.Count, 2, 40);
@@ -92,6 +92,8 @@ public class TerrainTrimeshTests
         wheel.AddComponent<TFWheelCollider>();
         wheel.AddComponent<TFMassBehaviour>();
         wheel.AddComponent<TFRigidbody>();
+        var byTheEdge = TFScene.Sphere(new Vector3(8, 2, 14.5f), 0.5f); // its bounds reach the grid's last node row
+        var beside = TFScene.Sphere(new Vector3(-1.5f, 2, 8), 0.5f); // off the surface, within the trigger box
 
         Player.Run(4);
 
@@ -99,6 +101,8 @@ public class TerrainTrimeshTests
         AssertRests(box, new Vector3(3, 1, 3));
         AssertRests(sphere, new Vector3(8, 1, 3));
         AssertRests(wheel, new Vector3(5, 0.6f, 8));
+        AssertRests(byTheEdge, new Vector3(8, 1, 14.5f));
+        Assert.True(beside.transform.position.y < -5, "fell past the surface");
     }
 
     static void AssertRests(GameObject body, Vector3 expected)

@@ -243,30 +243,30 @@ namespace TF
 
 	        if (mu2_used > 0)
 	        {
-		        J.Array[J.Offset+2].cfm = cfm;
+		        J.Array[J.Offset + n].cfm = cfm;
     		    
-		        J.Array[J.Offset+2].J1l = t;
-		        J.Array[J.Offset+2].J1a = Vector3.Cross(r0, t);
+		        J.Array[J.Offset + n].J1l = t;
+		        J.Array[J.Offset + n].J1a = Vector3.Cross(r0, t);
     		    
 		        if (node1.body != null)
 		        {
-			        J.Array[J.Offset+2].J2l = -t;
-			        J.Array[J.Offset+2].J2a = -Vector3.Cross(r1, t);
+			        J.Array[J.Offset + n].J2l = -t;
+			        J.Array[J.Offset + n].J2a = -Vector3.Cross(r1, t);
 		        }
 
 		        if ((contactInfo.surface.mode & TFSurfaceParameters.Mode.Motion2) != 0)
-			        J.Array[J.Offset+2].c = contactInfo.surface.motion2;
+			        J.Array[J.Offset + n].c = contactInfo.surface.motion2;
 
-		        J.Array[J.Offset+2].lo = -mu2_used * this.oneOverNumContacts;
-		        J.Array[J.Offset+2].hi = mu2_used * this.oneOverNumContacts;
+		        J.Array[J.Offset + n].lo = -mu2_used * this.oneOverNumContacts;
+		        J.Array[J.Offset + n].hi = mu2_used * this.oneOverNumContacts;
 
 		        if ((contactInfo.surface.mode & TFSurfaceParameters.Mode.Approx1_2) != 0)
 		        {
-			        J.Array[J.Offset+2].findex = 0;
+			        J.Array[J.Offset + n].findex = 0;
 		        }
 
 		        if ((contactInfo.surface.mode & TFSurfaceParameters.Mode.Slip2) != 0)
-			        J.Array[J.Offset+2].cfm = contactInfo.surface.slip2;
+			        J.Array[J.Offset + n].cfm = contactInfo.surface.slip2;
 
 		        n++;
 	        }
@@ -1130,7 +1130,7 @@ namespace TF
 	        // and -Qrot -- need to stick to Qrot.
 	        if (q.w < 0)
 	        {
-		        QuaternionExtension.invert_xyz(q);
+		        QuaternionExtension.invert_xyz(ref q);
 	        }
 
 	        float k = Constraint.fps * erp;

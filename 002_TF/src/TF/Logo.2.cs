@@ -14,9 +14,9 @@ namespace TF
     {
       Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
 
-      Stream stream = assembly.GetManifestResourceStream("TF.Logo.TheForceEngineLogo1.raw");
+      using Stream stream = assembly.GetManifestResourceStream("TF.Logo.TheForceEngineLogo1.raw");
 
-      BinaryReader reader = new BinaryReader(stream);
+      using BinaryReader reader = new BinaryReader(stream);
 
       Texture2D logoTexture = new Texture2D(1024, 645, TextureFormat.ARGB32, true);
 

@@ -121,9 +121,9 @@ public static class Matrix4x4Extension {
 	/// <param name="R">R.</param>
 	/// <param name="a">The alpha component.</param>
 	/// <param name="b">The blue component.</param>
-	public static void dRFrom2Axes(this Matrix4x4 R, Vector3 a, Vector3 b) {
-		// R is passed by value because Matrix4x4 is a struct, so the columns set below do not
-		// reach the caller.
+	public static void dRFrom2Axes(ref this Matrix4x4 R, Vector3 a, Vector3 b) {
+		// R is passed by reference because Matrix4x4 is a struct, so the columns set below reach
+		// the caller.
 		float l = a.magnitude;
 		if (l <= 0) {
 			Debug.LogError("zero length vector");

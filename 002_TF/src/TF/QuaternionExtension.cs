@@ -5,9 +5,10 @@ public static class QuaternionExtension {
 
 
 	/// <summary>
-	/// Quaternion is a struct taken by value, so these changes do not reach the caller.
+	/// Adds h times dq to q. Quaternion is a struct, so q is taken by reference for the change to
+	/// reach the caller.
 	/// </summary>
-	public static void MultiplyAdd(this Quaternion q, Quaternion dq, float h) {
+	public static void MultiplyAdd(ref this Quaternion q, Quaternion dq, float h) {
 		q.w += h * dq.w;
 		q.x += h * dq.x;
 		q.y += h * dq.y;
@@ -19,7 +20,7 @@ public static class QuaternionExtension {
 	/// Normalize the specified quaternion, stored as: { w, x, y, z }.
 	/// </summary>
 	/// <param name="a">The alpha component.</param>
-	public static void Normalize(this Quaternion a) {
+	public static void Normalize(ref this Quaternion a) {
 		// A zero-length quaternion becomes the identity rather than being divided by zero.
 		float l = a.w*a.w + a.x*a.x + a.y*a.y + a.z*a.z;
 		if (l > 0) {
@@ -48,9 +49,9 @@ public static class QuaternionExtension {
 
 
 	/// <summary>
-	/// The change is made on a copy and is lost when the method returns.
+	/// Sets the x, y and z components of q.
 	/// </summary>
-	public static void set_xyz(this Quaternion q, Vector3 v) {
+	public static void set_xyz(ref this Quaternion q, Vector3 v) {
 		q.x = v.x;
 		q.y = v.y;
 		q.z = v.z;
@@ -58,9 +59,9 @@ public static class QuaternionExtension {
 
 	
 	/// <summary>
-	/// The change is made on a copy and is lost when the method returns.
+	/// Negates the x, y and z components of q.
 	/// </summary>
-	public static void invert_xyz(this Quaternion q) {
+	public static void invert_xyz(ref this Quaternion q) {
 		q.x *= -1f;
 		q.y *= -1f;
 		q.z *= -1f;

@@ -21,7 +21,9 @@ namespace TF
 
 		private void Update()
 		{
-			if (!gameObject.GetComponent<Collider>().attachedRigidbody.IsSleeping())
+			// A collider with no rigidbody has nothing to sleep and keeps its own color.
+			Rigidbody body = gameObject.GetComponent<Collider>().attachedRigidbody;
+			if (body == null || !body.IsSleeping())
 			{
 				gameObject.GetComponent<MeshRenderer>().material.color = originalColor;
 			}

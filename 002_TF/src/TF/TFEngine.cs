@@ -207,36 +207,36 @@ public class TFEngine : Singleton<TFEngine> {
     static void Multiply1_12q11(ref Vector3 A0, ref Vector3 A1, ArraySegment<TFJoint.Constraint> J) {
         float sum;
         int m = J.Count;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J1l.x * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J1l.x * J.Array[J.Offset + j].lambda;
         A0.x = sum;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J1l.y * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J1l.y * J.Array[J.Offset + j].lambda;
         A0.y = sum;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J1l.z * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J1l.z * J.Array[J.Offset + j].lambda;
         A0.z = sum;
 
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J1a.x * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J1a.x * J.Array[J.Offset + j].lambda;
         A1.x = sum;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J1a.y * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J1a.y * J.Array[J.Offset + j].lambda;
         A1.y = sum;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J1a.z * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J1a.z * J.Array[J.Offset + j].lambda;
         A1.z = sum;
     }
 
     static void Multiply1_12q12(ref Vector3 A0, ref Vector3 A1, ArraySegment<TFJoint.Constraint> J) {
         float sum;
         int m = J.Count;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J2l.x * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J2l.x * J.Array[J.Offset + j].lambda;
         A0.x = sum;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J2l.y * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J2l.y * J.Array[J.Offset + j].lambda;
         A0.y = sum;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J2l.z * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J2l.z * J.Array[J.Offset + j].lambda;
         A0.z = sum;
 
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J2a.x * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J2a.x * J.Array[J.Offset + j].lambda;
         A1.x = sum;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J2a.y * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J2a.y * J.Array[J.Offset + j].lambda;
         A1.y = sum;
-        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].J2a.z * J.Array[J.Offset + j].c;
+        sum = 0f; for (int j = 0; j < m; j++) sum += J.Array[J.Offset + j].Copy.J2a.z * J.Array[J.Offset + j].lambda;
         A1.z = sum;
     }
 
@@ -535,6 +535,11 @@ public class TFEngine : Singleton<TFEngine> {
             J[i].lambda *= 0.9f;
 
             J[i].Copy.hi = J[i].hi;
+            // The rows are scaled below; the feedback forces need them as they were.
+            J[i].Copy.J1l = J[i].J1l;
+            J[i].Copy.J1a = J[i].J1a;
+            J[i].Copy.J2l = J[i].J2l;
+            J[i].Copy.J2a = J[i].J2a;
         }
 
         compute_invM_JT(m, J, nb, binfo);

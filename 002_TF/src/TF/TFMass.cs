@@ -70,7 +70,8 @@ namespace TF
 		{
 			mass = body.mass;
 			cog = body.centerOfMass;
-			I = Matrix4x4.TRS(cog, body.inertiaTensorRotation, body.inertiaTensor);
+			// R*diag*R^T: the principal moments turned into the body's frame.
+			I = Matrix4x4.TRS(Vector3.zero, body.inertiaTensorRotation, body.inertiaTensor) * Matrix4x4.TRS(Vector3.zero, body.inertiaTensorRotation, Vector3.one).transpose;
 			ComputeInverse();
 		}
 

@@ -203,7 +203,7 @@ namespace TF
             TFContactGeom contact = new TFContactGeom();
             contact.pos = ray1.transform.position + realtHit * ray1.transform.forward;
             contact.normal = R2.GetColumn3(nhitside) * tmp[nhitside];
-            contact.depth = ray1.length * (1 - realtHit);
+            contact.depth = ray1.length - realtHit;
             contacts.Add(contact);
 
             return 1;
@@ -230,7 +230,7 @@ namespace TF
             TFContactGeom contact = new TFContactGeom();
             contact.pos = ray1.transform.position + k * ray1.transform.forward;
             contact.normal = sign * plane.normal;
-            contact.depth = ray1.length * (1 - k);
+            contact.depth = ray1.length - k;
             contacts.Add(contact);
             return 1;
 
@@ -286,7 +286,7 @@ namespace TF
             float sign = (C < 0 || mode != 0) ? -1 : 1;
 
             contact.normal = (sign * (contact.pos - sphere_pos)).normalized;
-            contact.depth = ray.length * (1 - t);
+            contact.depth = ray.length - t;
             contacts.Add(contact);
 
             return 1;

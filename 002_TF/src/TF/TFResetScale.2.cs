@@ -75,7 +75,7 @@ namespace TF
 
         m.vertices = verts;
         m.RecalculateBounds();
-        m.RecalculateBounds();
+        m.RecalculateNormals();
       }
 
       // box

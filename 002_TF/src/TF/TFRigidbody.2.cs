@@ -302,11 +302,6 @@ namespace TF
 				rot.MultiplyAdd(DQ, dt);
 				rot.Normalize();
 				transform.rotation = rot;
-				rot.w += dt * DQ.w;
-				rot.x += dt * DQ.x;
-				rot.y += dt * DQ.y;
-				rot.z += dt * DQ.z;
-				transform.rotation = rot;
 				// compute velocities.average
 				float weight = 1f / ((float)autoDisable.average_samples);
 				velocities.average.linear = velocities.average.linear * (1f - weight) + velocities.current.linear * weight;

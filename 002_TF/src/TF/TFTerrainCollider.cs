@@ -140,24 +140,28 @@ namespace TF {
 		/// <summary>
 		/// Bounds are taken in terrain-local space. The max index is +1 so the exclusive loops
 		/// cover the partly overlapped last cell. Example: nodeLength 2 and x from 3 to 5 give
-		/// cells 1 and 2.
+		/// cells 1 and 2. The range is kept to the grid's cells, 0 to width - 2 and height - 2.
 		/// </summary>
 		void getMinMax(TFCollider b, out Bounds bounds, out int nMinX, out int nMaxX, out int nMinZ, out int nMaxZ) {
 
 			bounds = b.GetBounds(transform.worldToLocalMatrix);
             
 			float nodeLength = terrainData.nodeLength;
-			nMinX = Mathf.FloorToInt(bounds.min.x/nodeLength);
-			nMaxX = Mathf.FloorToInt(bounds.max.x/nodeLength) + 1;
-			nMinZ = Mathf.FloorToInt(bounds.min.z/nodeLength);
-			nMaxZ = Mathf.FloorToInt(bounds.max.z/nodeLength) + 1;
+			nMinX = Mathf.Max(0, Mathf.FloorToInt(bounds.min.x/nodeLength));
+			nMaxX = Mathf.Min(terrainData.heightMap.width - 1, Mathf.FloorToInt(bounds.max.x/nodeLength) + 1);
+			nMinZ = Mathf.Max(0, Mathf.FloorToInt(bounds.min.z/nodeLength));
+			nMaxZ = Mathf.Min(terrainData.heightMap.height - 1, Mathf.FloorToInt(bounds.max.z/nodeLength) + 1);
 		}
 
 		/// <summary>
 		/// If the bounds centre lies below the surface, one contact along -up is reported. Its
-		/// depth is capped at the body's height. Callers then skip the per-triangle tests.
+		/// depth is capped at the body's height. Callers then skip the per-triangle tests. A centre
+		/// off the grid has no surface under it.
 		/// </summary>
 		bool testDeepPenetration(TFCollider b, Bounds bounds, List<TFContactGeom> contactGeoms) {
+			float nodeLength = terrainData.nodeLength;
+			if(bounds.center.x < 0 || bounds.center.z < 0 || bounds.center.x >= (terrainData.heightMap.width - 1)*nodeLength || bounds.center.z >= (terrainData.heightMap.height - 1)*nodeLength)
+				return false;
 			float maxDepth = terrainData.GetHeight(bounds.center.x, bounds.center.z)-bounds.center.y;
 			if(maxDepth > 0) {
 				TFContactGeom contactGeom = new TFContactGeom();

@@ -318,7 +318,7 @@ namespace TF
 			int numberOfTriangles = indices.Length/3;
 	
 			this.triangles = new Triangle[numberOfTriangles];
-			List<Color32> vertexColors = new List<Color32>();
+			Color32[] vertexColors = new Color32[this.mesh.vertexCount];
 			
 			// Indices are stored as ushort, so meshes with more than 65535 vertices would truncate
 			// them.
@@ -363,11 +363,11 @@ namespace TF
 				rootCellr.AddTriangle(t);
 
 				Triangle tri = this.triangles[t];
-				// Three colours per triangle assume the vertex count equals the index count.
-				// Assigning colors32 requires the array length to match the vertex count.
-				vertexColors.Add(tri.color);
-				vertexColors.Add(tri.color);
-				vertexColors.Add(tri.color);
+				// One colour per vertex, as colors32 requires; a vertex shared by several
+				// triangles takes the colour of the last one.
+				vertexColors[tri.i0] = tri.color;
+				vertexColors[tri.i1] = tri.color;
+				vertexColors[tri.i2] = tri.color;
 
 			}
 
@@ -375,7 +375,7 @@ namespace TF
 			utilsEditor.ClearProgressBar();
 
 			if (modifyMeshColor)
-				this.mesh.colors32 = vertexColors.ToArray();
+				this.mesh.colors32 = vertexColors;
 		}
 		
 		public List<int> GetTouchedPrimitives(Bounds boundsInTrimeshSpace)

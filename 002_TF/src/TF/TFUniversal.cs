@@ -200,9 +200,9 @@ namespace TF {
 			Vector3 axs, axs1, axs2;
 			getAxes(out axs, out axs1, out axs2);
 
-			// Limit and motor rows start at 3 even when ball is false, so the first three rows are
-			// left unwritten in that case.
-			int s = 3;
+			// Limit and motor rows follow the three ball rows, or start at 0 when ball is false, as
+			// getInfo1 counted them.
+			int s = ball ? 3 : 0;
 			// addLimot returns how many rows it wrote, so s moves on only past rows that were
 			// used.
 			s += limot0.addLimot(this, J, s, axs, true);
@@ -232,7 +232,7 @@ namespace TF {
 		}
 
 
-        private struct SortRotations {
+        private class SortRotations {
             public Vector3 waxis;
 			public int index;
 			public float angle;
