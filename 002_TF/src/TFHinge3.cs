@@ -128,7 +128,7 @@ public class TFHinge3 : TFJoint {
 
     // Rake is body 1's z offset in the joint's frame; axis 0 is the joint's up in body 0's frame,
     // axis 1 the joint's right in body 1's frame.
-    rake = base.transform.InverseTransformPoint(tfRigidBody1.transform.position).z;
+    rake = transform.InverseTransformPoint(tfRigidBody1.transform.position).z;
 
     axis0 = node0.body.transform.InverseTransformDirection(this.transform.up);
     axis1 = tfRigidBody1.transform.InverseTransformDirection(this.transform.right);

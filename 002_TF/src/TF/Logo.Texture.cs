@@ -12,7 +12,7 @@ namespace TF
   {
     void LoadLogo()
     {
-      Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
+      Assembly assembly = Assembly.GetExecutingAssembly();
 
       using Stream stream = assembly.GetManifestResourceStream("TF.Logo.TheForceEngineLogo1.raw");
 

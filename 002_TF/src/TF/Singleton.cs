@@ -24,9 +24,9 @@ public class Singleton<T> : MonoBehaviour where T : Component
                 return null;
             }
 
-            if (Singleton<T>.instance != null)
+            if (instance != null)
             {
-                return Singleton<T>.instance;
+                return instance;
             }
 
             // Only reached while no instance is cached; the lookup scans the loaded scenes, so it
@@ -47,16 +47,16 @@ public class Singleton<T> : MonoBehaviour where T : Component
             }
             else
             {
-                Singleton<T>.instance = (T)objectsOfTypeT[0];
+                instance = (T)objectsOfTypeT[0];
 
                 // The first object found wins; extra copies are only warned about.
                 if (objectsOfTypeT.Length > 1)
                 {
                     Debug.LogWarning("[Singleton] " + typeof(T).Name + " should never be more than 1 in scene!");
-                    return Singleton<T>.instance;
+                    return instance;
                 }
 
-                return Singleton<T>.instance;
+                return instance;
             }
         }
     }

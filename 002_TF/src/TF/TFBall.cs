@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace TF
 {
-	public class TFBall : TF.TFJoint
+	public class TFBall : TFJoint
 	{
 		private Vector3 anchor0;
 		private Vector3 anchor1;

@@ -210,7 +210,7 @@ namespace TF
 	  iret[0] = i0;
 	  int iret_count = 1;
 	  for (j=1; j<m; j++) {
-		  q = (float)(j*(2*Mathf.PI/m) + A[i0]);
+		  q = j*(2*Mathf.PI/m) + A[i0];
 		  // Wraps the target into the (-pi, pi] range that Atan2 returns.
 		  if (q > Mathf.PI) q -= 2*Mathf.PI;
 		  float dmax = 1e9f;

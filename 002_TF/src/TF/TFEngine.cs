@@ -293,8 +293,7 @@ public class TFEngine : Singleton<TFEngine> {
             }
             var jinfo = p2.jinfo;
 
-            Matrix4x4 M;
-            M = new Matrix4x4();
+            Matrix4x4 M = new Matrix4x4();
 
             // this will be set once and not modified again
             for (int i = 0; i < nb; i++) {
@@ -380,8 +379,7 @@ public class TFEngine : Singleton<TFEngine> {
                     Vector3 a;
                     for (int i = 0; i < nb; i++) {
                         TFRigidbody b = body[i];
-                        float tmpVal = b.mass.invMass;
-                        binfo[i].tmp1l = b.facc * tmpVal + b.velocities.current.linear * (1f / stepsize);
+                        binfo[i].tmp1l = b.facc * b.mass.invMass + b.velocities.current.linear * (1f / stepsize);
                         a = binfo[i].invI.MultiplyVector(b.tacc);
 
                         binfo[i].tmp1a = a + b.velocities.current.angular * (1f / stepsize);
@@ -432,11 +430,10 @@ public class TFEngine : Singleton<TFEngine> {
             Vector3 v;
             for (int i = 0; i < nb; i++) {
                 TFRigidbody b = body[i];
-                Vector3 _v = b.facc * stepsize * b.mass.invMass;
-                b.velocities.current.linear += _v;
+                b.velocities.current.linear += b.facc * stepsize * b.mass.invMass;
 
                 b.tacc *= stepsize;
-                v = (Vector3)(binfo[i].invI * (Vector4)b.tacc);
+                v = binfo[i].invI * (Vector4)b.tacc;
                 b.velocities.current.angular += v;
 
                 b.facc = Vector3.zero;
@@ -670,8 +667,7 @@ public class TFEngine : Singleton<TFEngine> {
             TFCollision collision = getNextCollision();
             collision.Set(col0, col1);
             collisions.Add(collision);
-            int count = 0;
-            count = collision.GenerateContactGeoms_Managed();
+            int count = collision.GenerateContactGeoms_Managed();
             if (count > 0) {
                 collision.SetupContact(this);
             }

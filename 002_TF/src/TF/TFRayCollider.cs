@@ -244,8 +244,7 @@ namespace TF
         /// </summary>
         private static int ray_sphere_helper(TFRayCollider ray, Vector3 sphere_pos, float radius, List<TFContactGeom> contacts, int mode)
         {
-            Vector3 v;
-            v = ray.transform.position - sphere_pos;
+            Vector3 v = ray.transform.position - sphere_pos;
 
             float B = Vector3.Dot(v, ray.transform.forward);
             float C = Vector3.Dot(v, v) - radius * radius;

@@ -100,18 +100,18 @@ namespace TF
 				{
 					// The layer tracks awake/asleep state for this body and every collider it
 					// owns.
-					newLayer = TF.TFEngine.Instance.LAYER_DYNAMIC;
+					newLayer = TFEngine.Instance.LAYER_DYNAMIC;
 				}
 				else
 				{
-					newLayer = TF.TFEngine.Instance.LAYER_STATIC;
+					newLayer = TFEngine.Instance.LAYER_STATIC;
 				}
 				// Only when the layer really changes are the colliders walked, since Colliders
 				// searches the hierarchy each time.
 				if (newLayer != gameObject.layer)
 				{
 					gameObject.layer = newLayer;
-					foreach (TF.TFCollider c in Colliders)
+					foreach (TFCollider c in Colliders)
 					{
 						c.gameObject.layer = newLayer;
 					}
@@ -123,7 +123,7 @@ namespace TF
 
 		private void Awake()
 		{
-			foreach (TF.TFCollider C in Colliders)
+			foreach (TFCollider C in Colliders)
 			{
 				// Every collider under this body, up to nested rigidbodies, is linked back to it.
 				C.SetTFRigidbody(this);
@@ -134,7 +134,7 @@ namespace TF
 		private void OnEnable()
 		{
 			depthInHierarchy = transform.GetDepthInHierarchy();
-			TF.TFEngine.Instance.RegisterRigidbody(this);
+			TFEngine.Instance.RegisterRigidbody(this);
 			autoDisable_stepsleft = autoDisable.idle_steps;
 			autoDisable_timeleft = autoDisable.idle_time;
 			autoEnabled = true;
@@ -174,7 +174,7 @@ namespace TF
 
 		private void OnDisable()
 		{
-			TF.TFEngine.Instance.UnregisterRigidbody(this);
+			TFEngine.Instance.UnregisterRigidbody(this);
 			// removing any contact jointnode referenced elsewhere
 			for (int j = 0; j < contactNodes.Count; ++j)
 			{
@@ -194,7 +194,7 @@ namespace TF
 		{
 			if (massFromAttachedMassBehaviours)
 			{
-				TF.TFCollider[] Cs = Colliders;
+				TFCollider[] Cs = Colliders;
 				// A single collider on the body's own object takes its mass as is, with no frame
 				// change.
 				if (Cs.Length == 1 && Cs[0].transform == transform)
@@ -211,7 +211,7 @@ namespace TF
 					var mi = new TFMass();
 					List<Vector3> before_pos = new List<Vector3>();
 					List<Quaternion> before_rot = new List<Quaternion>();
-					foreach (TF.TFCollider C in Cs)
+					foreach (TFCollider C in Cs)
 					{
 						TFMassBehaviour mb = C.gameObject.GetComponent<TFMassBehaviour>();
 						if (mb != null)
@@ -261,13 +261,13 @@ namespace TF
 		{
 		}
 
-		private void addCollider(Transform t, List<TF.TFCollider> colliders, bool addColliderIfTFRigidBodyFound)
+		private void addCollider(Transform t, List<TFCollider> colliders, bool addColliderIfTFRigidBodyFound)
 		{
 			// Descendants carrying their own TFRigidbody are skipped along with their subtrees;
 			// only the root itself is counted.
-			if (!addColliderIfTFRigidBodyFound && t.gameObject.GetComponent<TF.TFRigidbody>())
+			if (!addColliderIfTFRigidBodyFound && t.gameObject.GetComponent<TFRigidbody>())
 				return;
-			TF.TFCollider tfc = t.gameObject.GetComponent<TF.TFCollider>();
+			TFCollider tfc = t.gameObject.GetComponent<TFCollider>();
 			if (tfc != null)
 			{
 				colliders.Add(tfc);
@@ -281,11 +281,11 @@ namespace TF
 		/// <summary>
 		/// search for colliders attached to transform and its descendants stopping at attached rigid bodies
 		/// </summary>
-		public TF.TFCollider[] Colliders
+		public TFCollider[] Colliders
 		{
 			get
 			{
-				List<TF.TFCollider> colliders = new List<TF.TFCollider>();
+				List<TFCollider> colliders = new List<TFCollider>();
 				addCollider(transform, colliders, true);
 				return colliders.ToArray();
 			}
@@ -303,7 +303,7 @@ namespace TF
 				rot.Normalize();
 				transform.rotation = rot;
 				// compute velocities.average
-				float weight = 1f / ((float)autoDisable.average_samples);
+				float weight = 1f / autoDisable.average_samples;
 				velocities.average.linear = velocities.average.linear * (1f - weight) + velocities.current.linear * weight;
 				velocities.average.angular = velocities.average.angular * (1f - weight) + velocities.current.angular * weight;
 
@@ -416,7 +416,7 @@ namespace TF
 		public void OnTransformChildrenChanged()
 		{
 			TFEngine.Instance.HierarchyHasChanged();
-			foreach (TF.TFCollider C in Colliders)
+			foreach (TFCollider C in Colliders)
 			{
 				C.SetTFRigidbody(this);
 			}

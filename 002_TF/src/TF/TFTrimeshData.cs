@@ -357,10 +357,9 @@ namespace TF
 			
 			for(int t = 0; t<numberOfTriangles;t++)
 			{
-				utilsEditor.DisplayProgressBar("Create From Mesh","Processing triangle "+t+"/"+numberOfTriangles,(float)t/(float)numberOfTriangles);
+				utilsEditor.DisplayProgressBar("Create From Mesh","Processing triangle "+t+"/"+numberOfTriangles,(float)t/numberOfTriangles);
 				
-				Cell rootCellr = cells[ cellsDictionary[0] ];
-				rootCellr.AddTriangle(t);
+				cells[ cellsDictionary[0] ].AddTriangle(t);
 
 				Triangle tri = this.triangles[t];
 				// One colour per vertex, as colors32 requires; a vertex shared by several

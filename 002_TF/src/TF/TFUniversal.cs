@@ -93,9 +93,7 @@ namespace TF {
 				getAxes(out waxis0, out waxis1, out waxis2);
 				qaxis.Normalize();
 				qaxis = qaxis * processAngle(angle);
-				Vector3 angles;
-
-				angles = new Vector3();
+				Vector3 angles = new Vector3();
 
 				sortRotations.Clear();
 				sortRotations.Add(new SortRotations(waxis0, 0, qaxis));
