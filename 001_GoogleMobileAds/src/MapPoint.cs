@@ -12,9 +12,9 @@ public class MapPoint : MonoBehaviour
         {
             // Spawns one edge marker per map point and links it to the player and this object.
             MapPointMidPointInstance = Instantiate(MapPointMidPoint);
-            MidPoint MPMP = MapPointMidPointInstance.GetComponent<MidPoint>();
-            MPMP.Player = GameObject.FindGameObjectWithTag("Player");
-            MPMP.MapPoint = this.gameObject;
+            MidPoint midPoint = MapPointMidPointInstance.GetComponent<MidPoint>();
+            midPoint.Player = GameObject.FindGameObjectWithTag("Player");
+            midPoint.MapPoint = this.gameObject;
         }
 
     }

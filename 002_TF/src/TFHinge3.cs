@@ -170,9 +170,9 @@ public class TFHinge3 : TFJoint {
     J.Array[J.Offset+1].J1a = Vector3.Cross(anchor,wright);
     J.Array[J.Offset+2].J1a = Vector3.Cross(anchor,wforward);
 
-    float dt = Constraint.fps;
-    float k1 = dt * erp1;
-    float k = dt * erp;
+    float fps = Constraint.fps;
+    float k1 = fps * erp1;
+    float k = fps * erp;
 
     anchor += node0.body.transform.position;
 

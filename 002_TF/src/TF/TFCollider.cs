@@ -106,17 +106,17 @@ namespace TF
         /// </summary>
         private void registerCollision(Collider otherCollider)
         {
-            TFCollider otherRT = otherCollider.gameObject.GetComponent<TFCollider>();
-            if (otherRT != null && this.enabled && otherRT.enabled)
+            TFCollider other = otherCollider.gameObject.GetComponent<TFCollider>();
+            if (other != null && this.enabled && other.enabled)
             {
                 TFRigidbody body1 = tfRigidbody;
-                TFRigidbody body2 = otherRT.tfRigidbody;
+                TFRigidbody body2 = other.tfRigidbody;
 
                 if (body1 != body2 && (TFEngine.Instance.collisionBetweenConnectedBodies || !TFRigidbody.AreConnected(body1, body2)))
                 {
                     // Each collider of an overlapping pair gets its own trigger callback, so this
                     // can run for (this, other) and for (other, this) in the same step.
-                    TFEngine.Instance.RegisterCollision(this, otherRT);
+                    TFEngine.Instance.RegisterCollision(this, other);
                 }
             }
         }

@@ -197,7 +197,7 @@ public class TFEngine : Singleton<TFEngine> {
         internal Vector3 cforcel, cforcea;
     };
 
-    struct QuickStepperStruct2 {
+    struct QuickStepperStruct {
         internal List<TFJoint> joint;
         internal TFJoint.Info1[] jinfo;
         internal BodyInfo[] binfo;
@@ -240,7 +240,7 @@ public class TFEngine : Singleton<TFEngine> {
         A1.z = sum;
     }
 
-    QuickStepperStruct2 p2;
+    QuickStepperStruct p2;
     QuickStepParameters qs;
 
     void initWorkStructs() {

@@ -123,13 +123,13 @@ namespace TF
 		public int CollideWithRay(TFRayCollider ray, List<TFContactGeom> contactGeoms) {
 			int n=0;
 			Ray r;
-			float rangeSqr;
-			ray.GetRay(out r, out rangeSqr);
+			float range;
+			ray.GetRay(out r, out range);
 			// This projects the sphere centre onto the ray. The contact point is then the closest
 			// point on the ray.
 			float t = Vector3.Dot(r.direction, transform.position - r.origin);
 			
-			if ( (t>=0) && (t<=rangeSqr) ) {
+			if ( (t>=0) && (t<=range) ) {
 				
 				n += CollideWithPoint(r.origin + (r.direction * t), contactGeoms);
 				
@@ -154,7 +154,7 @@ namespace TF
 		public static int dCollideSphereBox(TFSphereCollider sphere1, TFBoxCollider box2, List<TFContactGeom> contacts) {
 			float real;
 			// This is set when any axis was clamped, which means the centre lies outside the box.
-			bool inside_ctr=false;
+			bool outside_ctr=false;
 			
 			// get sizes/2
 			Vector3 boxsize;
@@ -167,45 +167,45 @@ namespace TF
 			boxsize = new Vector3();
 			sph_pos = new Vector3();
 
-			Matrix4x4 w2bMatrix = box2.transform.localToWorldMatrix;
+			Matrix4x4 b2wMatrix = box2.transform.localToWorldMatrix;
 
 			boxsize.x = box2.size.x*0.5f;
-			sph_pos.x = Vector3.Dot(sphCenterToBoxCenter, w2bMatrix.GetColumn3(0));
+			sph_pos.x = Vector3.Dot(sphCenterToBoxCenter, b2wMatrix.GetColumn3(0));
 
 			if (sph_pos.x < -boxsize.x) {
 				sph_pos.x=-boxsize.x;
-				inside_ctr=true;
+				outside_ctr=true;
 			}
 			if (sph_pos.x > boxsize.x) {
 				sph_pos.x=boxsize.x;
-				inside_ctr=true;
+				outside_ctr=true;
 			}
 
 			boxsize.y = box2.size.y*0.5f;
-			sph_pos.y = Vector3.Dot(sphCenterToBoxCenter, w2bMatrix.GetColumn3(1));
+			sph_pos.y = Vector3.Dot(sphCenterToBoxCenter, b2wMatrix.GetColumn3(1));
 
 			if (sph_pos.y < -boxsize.y) {
 				sph_pos.y=-boxsize.y;
-				inside_ctr=true;
+				outside_ctr=true;
 			}
 			if (sph_pos.y > boxsize.y) {
 				sph_pos.y=boxsize.y;
-				inside_ctr=true;
+				outside_ctr=true;
 			}
 
 			boxsize.z = box2.size.z*0.5f;
-			sph_pos.z = Vector3.Dot(sphCenterToBoxCenter, w2bMatrix.GetColumn3(2));
+			sph_pos.z = Vector3.Dot(sphCenterToBoxCenter, b2wMatrix.GetColumn3(2));
 
 			if (sph_pos.z < -boxsize.z) {
 				sph_pos.z=-boxsize.z;
-				inside_ctr=true;
+				outside_ctr=true;
 			}
 			if (sph_pos.z > boxsize.z) {
 				sph_pos.z=boxsize.z;
-				inside_ctr=true;
+				outside_ctr=true;
 			}
 			
-			if (!inside_ctr) {
+			if (!outside_ctr) {
 				// centre of sphere1 is inside box2:
 				// find the face of box2 closest to it, its distance
 				// gives the depth of penetration
@@ -228,7 +228,7 @@ namespace TF
 				contactGeom.normal = Vector3.zero;
 
 				contactGeom.normal[planeId] = sph_pos[planeId] > 0 ? 1 : -1;
-				contactGeom.normal = w2bMatrix.MultiplyVector(contactGeom.normal);
+				contactGeom.normal = b2wMatrix.MultiplyVector(contactGeom.normal);
 
 				// Example: half extent 1 and sph_pos.x 0.8 give real 0.2. With radius 0.5 the
 				// depth is 0.7.
@@ -237,7 +237,7 @@ namespace TF
 				return 1;
 			}
 
-			Vector3 closestPoint = w2bMatrix.MultiplyVector(sph_pos);
+			Vector3 closestPoint = b2wMatrix.MultiplyVector(sph_pos);
 			Vector3 betweenSphereCenterAndPlanePos =  sphCenterToBoxCenter - closestPoint;
 
 			real = sphere1.radius - betweenSphereCenterAndPlanePos.magnitude;
