@@ -583,9 +583,8 @@ namespace TF
             // See if the hinge has reached a rotational limit.
             if (limot.HasRotationalLimits)
             {
-                // 57.29578 converts radians to degrees. The cached angle is what
-                // testRotationalLimit compares against.
-                angle = getHingeAngle(node0.body, node1.body, axis0, qrel) * 57.29578f;
+                // The cached angle, in degrees, is what testRotationalLimit compares against.
+                angle = getHingeAngle(node0.body, node1.body, axis0, qrel) * Mathf.Rad2Deg;
                 if (limot.testRotationalLimit(angle))
                     info.m = 6;
             }
@@ -710,7 +709,7 @@ namespace TF
         public float GetAngle()
         {
             // Converts to degrees, the same units used for the limit test.
-            return getHingeAngle(node0.body, node1.body, axis0, qrel) * 57.29578f;
+            return getHingeAngle(node0.body, node1.body, axis0, qrel) * Mathf.Rad2Deg;
         }
 
 	    /// <summary>

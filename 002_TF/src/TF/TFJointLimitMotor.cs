@@ -81,7 +81,7 @@ namespace TF
             // At a stop the row pushes back out, correcting the error (degrees when rotational)
             // with the joint's erp, unless the motor pulls away from it faster; a motor that does
             // not keeps pushing into the stop with up to fmax while the row holds the axis there.
-            float c = stop == 0 ? 0 : -TFJoint.Constraint.fps * joint.erp * (rotational ? limit_err * Mathf.PI / 180f : limit_err);
+            float c = stop == 0 ? 0 : -TFJoint.Constraint.fps * joint.erp * (rotational ? limit_err * Mathf.Deg2Rad : limit_err);
             if (stop == 0 || (fmax > 0 && (stop == 1 ? vel > c : vel < c)))
             {
                 // The motor drives the rate toward vel within ±fmax.
