@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using SWS;
 using UnityEngine.Events;
-using UnityEngine.UI;
 
 /// <summary>
 /// Runs one gameplay scene. The level comes from the PlayerPrefs key "SelectedLevel" and the
