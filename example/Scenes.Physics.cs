@@ -51,7 +51,7 @@ static partial class Host
         Box(h, V(1.5f, 1.5f, 1.5f), true);
         Add<Hand>(h).grabbed = Obj("Grabbed", h, V(0, 3, -3)).transform;
 
-        // P1, P2: the ground, a box and a sphere, and bodies dropped on them.
+        // The ground, a box and a sphere, and bodies dropped on them.
         GameObject ground = Obj("Ground");
         Box(ground, V(100, 1, 100), false);
         Add<TFPlaneCollider>(ground);
@@ -60,7 +60,7 @@ static partial class Host
         BoxBody("Box2", null, V(0, 4, 0), Vector3.one);
         SphereBody("Sphere2", null, V(2.6f, 4, 0), 0.5f);
         SphereBody("Sphere3", null, V(0.1f, 6.5f, 0), 0.5f);
-        // P3: a body held up by the four rays under it.
+        // A body held up by the four rays under it.
         GameObject probe = BoxBody("RayProbe", null, V(5, 2, -3), V(1, 0.3f, 1));
         for (int i = 0; i < 4; i++)
         {
@@ -70,12 +70,12 @@ static partial class Host
             Add<LineRenderer>(ray);
             Add<TFRayCollider>(ray).length = 1.5f;
         }
-        // P4: a wheel lying flat, a wheel and a sphere dropped on it.
+        // A wheel lying flat, a wheel and a sphere dropped on it.
         Wheel("Wheel", V(-4, 1, 0));
         Wheel("Wheel2", V(-4, 2.5f, 0.3f));
         SphereBody("WheelSphere", null, V(-4.4f, 4, 0), 0.3f);
 
-        // P7: joints at their anchors.
+        // Joints at their anchors.
         TFRigidbody bob = BoxBody("PendulumBob", null, V(10, 5, 0), V(0.4f, 0.4f, 0.4f)).GetComponent<TFRigidbody>();
         Add<TFDrawDirection>(bob.gameObject).axis = Axis.Y;
         Joint<TFHinge>("Pendulum", V(8, 5, 0), bob).axis = Axis.Z;
@@ -104,8 +104,8 @@ static partial class Host
         susp.susp_erp = 0.4f;
         susp.susp_cfm = 0.01f;
 
-        // P8: a body whose mass sums its two colliders'; P9: scaled bodies baked by TFResetScale;
-        // P11: a floating body its testrbody spins.
+        // A body whose mass sums its two colliders'; scaled bodies baked by TFResetScale;
+        // a floating body its testrbody spins.
         GameObject compound = Obj("Compound", null, V(-8, 2, 0));
         BoxBody("CompoundBox", compound, V(-8.5f, 2, 0), Vector3.one, false);
         SphereBody("CompoundSphere", compound, V(-7.5f, 2, 0), 0.5f, false).GetComponent<TFMassBehaviour>().value = 3;
@@ -126,7 +126,7 @@ static partial class Host
         spinner.GetComponent<TFRigidbody>().noGravity = true;
         Add<testrbody>(spinner).torque = V(0, 0.01f, 0);
 
-        // P5: a terrain from a height map, flat then rising past x 10, and bodies on it; at unit scale, as
+        // A terrain from a height map, flat then rising past x 10, and bodies on it; at unit scale, as
         // the terrain collider takes none, and its trigger box within the height data (1.5..13.5 of 0..15).
         var map = new Texture2D(16, 16) { name = "HeightMap" };
         for (int y = 0; y < 16; y++)
@@ -150,8 +150,8 @@ static partial class Host
         SphereBody("TerrainSphere", null, V(28, 3, 14), 0.5f);
         Wheel("TerrainWheel", V(25, 3, 20));
 
-        // P6: a trimesh from a mesh (8 x 8 quads, three vertices a triangle, flat then rising past x 8)
-        // and bodies on it; P9: scaled, and TFResetScale bakes the scale into it.
+        // A trimesh from a mesh (8 x 8 quads, three vertices a triangle, flat then rising past x 8)
+        // and bodies on it; scaled, and TFResetScale bakes the scale into it.
         var verts = new List<Vector3>();
         var tris = new List<int>();
         for (int z = 0; z < 8; z++)
@@ -176,7 +176,7 @@ static partial class Host
         SphereBody("TrimeshSphere", null, V(-22, 3, 14), 0.5f);
         Wheel("TrimeshWheel", V(-25, 3, 20));
 
-        // P12, P18: Unity bodies (no TF) with their sleep colours; the capsule's skin sized by the editor.
+        // Unity bodies (no TF) with their sleep colours; the capsule's skin sized by the editor.
         GameObject physx = Obj("PhysxBox", null, V(-2, 0.5f, -3));
         Box(physx, Vector3.one, false);
         Add<Rigidbody>(physx);

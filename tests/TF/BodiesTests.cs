@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.TF
 {
-    // P1–P4, P8–P11, P16 and the rules under them: contacts of each collider pair, islands, sleep, mass sums.
+    // Bodies, colliders, forces and time, and the rules under them: contacts of each collider pair, islands, sleep, mass sums.
     public class BodiesTests
     {
         public BodiesTests() { Player.Reset(); }
@@ -53,7 +53,6 @@ namespace Tests.TF
             return ray;
         }
 
-        // P1
         [Fact]
         public void BoxAndSphereDroppedOnPlaneComeToRest()
         {
@@ -67,7 +66,7 @@ namespace Tests.TF
             Assert.True(box.transform.up.y > 0.999f);
         }
 
-        // P1: bounce from the engine's TFSurfaceParameters
+        // Bounce from the engine's TFSurfaceParameters
         [Fact]
         public void SurfaceBounceMakesASphereRebound()
         {
@@ -86,7 +85,7 @@ namespace Tests.TF
             Assert.InRange(high, 0.7f, 2.0f);
         }
 
-        // P1: friction from the engine's TFSurfaceParameters
+        // Friction from the engine's TFSurfaceParameters
         [Fact]
         public void SurfaceFrictionStopsASlidingBox()
         {
@@ -99,7 +98,7 @@ namespace Tests.TF
             Assert.InRange(box.transform.position.y, 0.45f, 0.52f);
         }
 
-        // P1: with AxisDependant, mu2 alone brakes the second friction direction (z on the ground)
+        // With AxisDependant, mu2 alone brakes the second friction direction (z on the ground)
         [Fact]
         public void SecondFrictionDirectionAloneStopsOnlyItsOwnMotion()
         {
@@ -115,7 +114,6 @@ namespace Tests.TF
             Assert.InRange(box.transform.position.y, 0.45f, 0.52f);
         }
 
-        // P2
         [Fact]
         public void BodiesComeToRestOnEachOther()
         {
@@ -133,7 +131,7 @@ namespace Tests.TF
             Near(new Vector3(6, 1.5f, 0), sphereOnBox.transform.position, 0.05f);
         }
 
-        // P3: the ray's contact is where it enters, the normal faces back to its origin, the depth is what lies beyond
+        // The ray's contact is where it enters, the normal faces back to its origin, the depth is what lies beyond
         [Fact]
         public void RayHitsBoxPlaneAndSphere()
         {
@@ -154,7 +152,6 @@ namespace Tests.TF
             Assert.Empty(Collide(ray, sphere));
         }
 
-        // P4
         [Fact]
         public void WheelRestsOnPlaneAndMakesItsTorusMesh()
         {
@@ -173,7 +170,7 @@ namespace Tests.TF
             Assert.Equal(32, saved.vertexCount);
         }
 
-        // P4: against plane, sphere, box, wheel and ray (the last four as a sphere of r+s)
+        // Against plane, sphere, box, wheel and ray (the last four as a sphere of r+s)
         [Fact]
         public void WheelContactsWithEachCollider()
         {
@@ -257,7 +254,7 @@ namespace Tests.TF
             }
         }
 
-        // P8: a body's mass combined from its colliders' TFMassBehaviours, about the combined cog
+        // A body's mass combined from its colliders' TFMassBehaviours, about the combined cog
         [Fact]
         public void BodyMassIsTheSumOfItsColliders()
         {
@@ -321,7 +318,6 @@ namespace Tests.TF
             Assert.Equal(0, m.I[1, 3], 4);
         }
 
-        // P9
         [Fact]
         public void ResetScaleBakesTheScaleIntoShapes()
         {
@@ -357,7 +353,6 @@ namespace Tests.TF
             Near(Vector3.one, box.transform.localScale);
         }
 
-        // P10
         [Fact]
         public void RestingBoxSleepsAndAForceWakesIt()
         {
@@ -413,7 +408,6 @@ namespace Tests.TF
             Assert.False(alone.autoEnabled);
         }
 
-        // P11
         [Fact]
         public void ForcesAndTorquesPushAndTurnBodies()
         {
@@ -465,7 +459,6 @@ namespace Tests.TF
             Near(new Vector3(0, 0, -1), R.GetColumn3(2));
         }
 
-        // P11: testrbody
         [Fact]
         public void TestrbodySpinsItsBodyAboutItsOwnAxis()
         {
@@ -480,7 +473,6 @@ namespace Tests.TF
             Near(go.transform.up, w.normalized, 0.01f);
         }
 
-        // P16
         [Fact]
         public void TimeSettingsSetTheStepTheCapAndTheScale()
         {

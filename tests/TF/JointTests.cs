@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests.TF
 {
-    // P7 and the joint rules, as a scene joins them: TFEngine, TF boxes as bodies, joint objects at their anchors.
+    // The joints and their rules, as a scene joins them: TFEngine, TF boxes as bodies, joint objects at their anchors.
     public class JointTests
     {
         public JointTests() { Player.Reset(); TFScene.Engine(); }
@@ -25,7 +25,7 @@ namespace Tests.TF
             return joint;
         }
 
-        [Fact] // P7: a ball pendulum swings at its length, AddTorque turns a hinge, AddForce moves a slider
+        [Fact] // A ball pendulum swings at its length, AddTorque turns a hinge, AddForce moves a slider
         public void JointsMoveTheirBodies()
         {
             var bob = Body(new Vector3(1, 0, 0));

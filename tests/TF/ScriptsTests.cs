@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.TF
 {
-    // P12–P15, P17, P18: the demo scripts of the Physics scene and the overlays.
+    // The demo scripts of the Physics scene and the overlays.
     public class ScriptsTests
     {
         public ScriptsTests() { Player.Reset(); }
@@ -46,7 +46,6 @@ namespace Tests.TF
 
         static Material Red() => new Material(Shader.Find("Standard")) { color = Color.red };
 
-        // P12
         [Fact]
         public void PhysicsHandDragsTheNearestBodyUnderTheMouse()
         {
@@ -63,7 +62,7 @@ namespace Tests.TF
             Assert.Contains(GUI.Drawn, l => l.StartsWith("Box (0, 743, 1024, 25) PhysicsHand: Left click"));
         }
 
-        // P12: a Unity Rigidbody
+        // A Unity Rigidbody
         [Fact]
         public void PhysicsHandDragsAUnityRigidbody()
         {
@@ -78,7 +77,7 @@ namespace Tests.TF
             Assert.InRange(cube.transform.position.x, 0.3f, 3);
         }
 
-        // P13, and TFGUI's texts
+        // Hand, and TFGUI's texts
         [Fact]
         public void HandGrabsWhatItTouchesAndListsItOnTFGUI()
         {
@@ -100,7 +99,7 @@ namespace Tests.TF
             Assert.Null(cube.transform.parent);
         }
 
-        // P15: TFGUI event texts last their duration
+        // TFGUI event texts last their duration
         [Fact]
         public void TFGUIShowsATextForItsDuration()
         {
@@ -113,7 +112,6 @@ namespace Tests.TF
             Assert.DoesNotContain(GUI.Drawn, l => l.EndsWith("contact!"));
         }
 
-        // P14
         [Fact]
         public void CameraControlMovesWithThePadKeepsItsPoseAndTogglesTheEngine()
         {
@@ -147,7 +145,7 @@ namespace Tests.TF
             Player.Frame();
         }
 
-        // P14: the editor style — right button turns, middle pans, the wheel zooms
+        // The editor style — right button turns, middle pans, the wheel zooms
         [Fact]
         public void MouseCameraInEditorStyleTurnsPansAndZooms()
         {
@@ -165,7 +163,7 @@ namespace Tests.TF
             Assert.True((new Vector3(Mathf.Sin(yaw), -0.5f, Mathf.Cos(yaw)) - cam.transform.position).magnitude < 1e-3f);
         }
 
-        // P14: the ODE style turns the other way; the arrow keys move it
+        // The ODE style turns the other way; the arrow keys move it
         [Fact]
         public void MouseCameraInOdeStyleTurnsTheOtherWayAndArrowsMoveIt()
         {
@@ -179,7 +177,7 @@ namespace Tests.TF
             Assert.True((cam.transform.forward * 10 - cam.transform.position).magnitude < 0.2f);
         }
 
-        // P14: the mouse is ignored for two frames after the focus comes back
+        // The mouse is ignored for two frames after the focus comes back
         [Fact]
         public void MouseCameraWaitsTwoFramesAfterFocusReturns()
         {
@@ -194,7 +192,7 @@ namespace Tests.TF
             Assert.Equal(2.5f, cam.transform.eulerAngles.y, 3);
         }
 
-        // P15: the banner once in the log, the logo texture drawn by LogoGUI
+        // The banner once in the log, the logo texture drawn by LogoGUI
         [Fact]
         public void EngineLogsTheBannerOnceAndDrawsTheLogo()
         {
@@ -214,7 +212,7 @@ namespace Tests.TF
             Assert.Contains(GUI.Drawn, l => l.StartsWith(FormattableString.Invariant($"DrawTexture (924, 668, {width}, 50)")));
         }
 
-        // P15: TFProfiler shows the last second's timings of the engine's blocks
+        // TFProfiler shows the last second's timings of the engine's blocks
         [Fact]
         public void ProfilerShowsTheEngineTimings()
         {
@@ -227,7 +225,6 @@ namespace Tests.TF
                 Assert.Contains(GUI.Drawn, l => System.Text.RegularExpressions.Regex.IsMatch(l, @"\) " + block + @": \d+\.\d{3}ms \d+\.\d{2}% \((49|50|51)\)$"));
         }
 
-        // P15
         [Fact]
         public void FileLoggerAppendsTheLogToAFile()
         {
@@ -247,7 +244,6 @@ namespace Tests.TF
             Assert.True(first >= 0 && second > first, text);
         }
 
-        // P17
         [Fact]
         public void DrawPhysicsDrawsContactsDirectionsAndPositions()
         {
@@ -265,7 +261,6 @@ namespace Tests.TF
             Assert.Equal(1 + 3 + 5 * contacts, Debug.DrawLineCount);
         }
 
-        // P18
         [Fact]
         public void ShowPhysxSleepingGreysASleepingRigidbody()
         {
@@ -282,7 +277,6 @@ namespace Tests.TF
             Assert.Equal(Color.red, renderer.material.color);
         }
 
-        // P18
         [Fact]
         public void CapsuleHelperSizesItsSkinAndGreysItWhenAsleep()
         {

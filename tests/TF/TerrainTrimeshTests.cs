@@ -4,7 +4,7 @@ using UnityEditor;
 using UnityEngine;
 using Xunit;
 
-// P5 and P6 of JOBS.md: a terrain and a trimesh made the way the editor makes them, and a box, a
+// A terrain and a trimesh made the way the editor makes them, and a box, a
 // sphere and a wheel dropped on each coming to rest on the surface.
 public class TerrainTrimeshTests
 {
