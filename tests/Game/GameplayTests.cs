@@ -18,7 +18,7 @@ namespace Tests.Game
         static bool Advert() => Log.Any(l => l.StartsWith("Interstitial advert shown"));
 
         [Fact]
-        public void G5StartSetsLevelVehicleSnowObjectiveTimerAndMovesTheTrainOnItsPath()
+        public void StartSetsLevelVehicleSnowObjectiveTimerAndMovesTheTrainOnItsPath()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             PlayerPrefs.SetInt("snowset", 1);
@@ -78,7 +78,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G6TheTimerRunningOutShowsTheFailedScreenWithAnAdvert()
+        public void TheTimerRunningOutShowsTheFailedScreenWithAnAdvert()
         {
             var gpc = Gameplay(1);
             gpc.DisableLevelObjectiveScreen();
@@ -91,7 +91,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G7PauseResumeRestartAndMainMenu()
+        public void PauseResumeRestartAndMainMenu()
         {
             var gpc = Gameplay();
             gpc.DisableLevelObjectiveScreen();
@@ -117,7 +117,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G8TheTrainOnItsPathReachesTheDestinationAndCompletesTheLevel()
+        public void TheTrainOnItsPathReachesTheDestinationAndCompletesTheLevel()
         {
             PlayerPrefs.SetInt("Coins", 100);
             var gpc = Gameplay();
@@ -168,7 +168,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G9JunctionSliderIndicatorsPathChoiceAndLevelFailed()
+        public void JunctionSliderIndicatorsPathChoiceAndLevelFailed()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay();
@@ -218,7 +218,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G10ATrainInTheBlastTriggerSetsOffTheBlastsStopsItsSoundThenFails()
+        public void ATrainInTheBlastTriggerSetsOffTheBlastsStopsItsSoundThenFails()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay();
@@ -242,7 +242,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G11CameraViewsCycleOuterInnerPublicRotatingWithOneSharedIndex()
+        public void CameraViewsCycleOuterInnerPublicRotatingWithOneSharedIndex()
         {
             var gpc = Gameplay();
             GameObject[] views = { gpc.cameouter, gpc.cameinner, gpc.cameinnerpublic, gpc.camrotatetrain };
@@ -256,7 +256,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G12StartAnimationCutSceneHandbrakeAndReset()
+        public void StartAnimationCutSceneHandbrakeAndReset()
         {
             var gpc = Gameplay(60, levels => levels[0].havestartAnimation = true);
             Assert.True(Shown(gpc.SelectedLevel.LevelStartAnimation));
@@ -281,7 +281,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G13Level4EventShowsSlowDownThenTrafficAndLevel1HandlerTurnsItsObjectOn()
+        public void Level4EventShowsSlowDownThenTrafficAndLevel1HandlerTurnsItsObjectOn()
         {
             var ev = Box("Level4Event", Vector3.zero, true).AddComponent<Level4EventHandler>();
             ev.slowDownTextFlag = true;
@@ -301,7 +301,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G14TutorialDialogsFollowEachOther5SAfterEachDismissal()
+        public void TutorialDialogsFollowEachOther5SAfterEachDismissal()
         {
             GameObject root = Obj("levelDialougeHandler", default, false);
             var t = root.AddComponent<levelDialougeHandler>();
@@ -334,7 +334,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G15RadarFollowsFromAboveAndMapPointMarkerShowsByDistance()
+        public void RadarFollowsFromAboveAndMapPointMarkerShowsByDistance()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay(60, levels => levels[1].levelNo = 3);
@@ -368,7 +368,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G16MachineJointButtonWhileACARIsInsideAndTheCutterToggles()
+        public void MachineJointButtonWhileACARIsInsideAndTheCutterToggles()
         {
             var machine = Box("Machine", Vector3.zero, true).AddComponent<MachinesHandler>();
             machine.JointButton = Add<UnityEngine.UI.Button>("JointUnjointbtn", false);

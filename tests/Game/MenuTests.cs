@@ -54,7 +54,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G1MenuPanelsSwitchWithAClickSoundThatSurvivesSceneLoads()
+        public void MenuPanelsSwitchWithAClickSoundThatSurvivesSceneLoads()
         {
             var lsc = Menu(2);
             AudioSource audio = Object.FindObjectOfType<MainMenuSoundManager>().audio;
@@ -80,7 +80,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G2LocksBelowLevelLockAreHiddenAndOnlyUnlockedLevelsLoad()
+        public void LocksBelowLevelLockAreHiddenAndOnlyUnlockedLevelsLoad()
         {
             PlayerPrefs.SetInt("LevelLock", 3);
             var lsc = Menu(5);
@@ -96,7 +96,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G3APaidPurchaseUnlocksEveryLevelNowAndOnEveryMenuLoad()
+        public void APaidPurchaseUnlocksEveryLevelNowAndOnEveryMenuLoad()
         {
             Billing.SetPaid(true);
             var lsc = Menu(3);
@@ -126,7 +126,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G4VehicleSelectionMovesTheCameraShowsPricesAndBuysWithEnoughCoins()
+        public void VehicleSelectionMovesTheCameraShowsPricesAndBuysWithEnoughCoins()
         {
             PlayerPrefs.SetInt("Coins", 500);
             Load("vehicleselection");
@@ -179,7 +179,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void G17ShowAddsShowsAnInterstitialEachTime()
+        public void ShowAddsShowsAnInterstitialEachTime()
         {
             var ads = Add<AdsCallingManager>("Ads");
             Log.Clear();
