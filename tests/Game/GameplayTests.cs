@@ -51,7 +51,7 @@ namespace Tests.Game
         [InlineData(1)]
         [InlineData(2)]
         [InlineData(3)]
-        public void RuleEachVehicleShowsOnlyItsOwnSliderCameraRigAndBrake(int vehicle)
+        public void EachVehicleShowsOnlyItsOwnSliderCameraRigAndBrake(int vehicle)
         {
             PlayerPrefs.SetInt("CurrentVehicle", vehicle);
             var gpc = Gameplay();
@@ -68,7 +68,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void RuleTheTimerShowsWholeMinutesAndSecondsToATenth()
+        public void TheTimerShowsWholeMinutesAndSecondsToATenth()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay(125);
@@ -138,7 +138,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void RuleCoins300WithAnEndAnimationWhichNeitherUnlocksNorSlowsTime()
+        public void Coins300WithAnEndAnimationWhichNeitherUnlocksNorSlowsTime()
         {
             PlayerPrefs.SetInt("Coins", 100);
             var gpc = Gameplay(60, levels => levels[0].haveEndAnimation = true);
@@ -152,7 +152,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void RuleLevelLockRisesOnlyOnTheHighestLevelAndStopsAt8AsDoesTheNextLevel()
+        public void LevelLockRisesOnlyOnTheHighestLevelAndStopsAt8AsDoesTheNextLevel()
         {
             var gpc = Gameplay();
             PlayerPrefs.SetInt("LevelLock", 5);
@@ -197,7 +197,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void RuleTheJunctionLatchTakesOneReadingPerPathUntil2SAfterItStarts()
+        public void TheJunctionLatchTakesOneReadingPerPathUntil2SAfterItStarts()
         {
             PlayerPrefs.SetInt("SelectedLevel", 1);
             var gpc = Gameplay();

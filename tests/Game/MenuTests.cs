@@ -114,7 +114,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void RuleAnUnpaidPurchaseLeavesEveryLevelLocked()
+        public void AnUnpaidPurchaseLeavesEveryLevelLocked()
         {
             var lsc = Menu(3);
             lsc.unlockAllLevels();
