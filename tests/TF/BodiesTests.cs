@@ -197,7 +197,7 @@ namespace Tests.TF
             }
         }
 
-        // Rule: contacts of the plane point into it, one per sunk point
+        // Contacts of the plane point into it, one per sunk point
         [Fact]
         public void PlaneContactsPointIntoThePlane()
         {
@@ -221,7 +221,7 @@ namespace Tests.TF
             }
         }
 
-        // Rule: body–body normals point from the other collider toward this one
+        // Body–body normals point from the other collider toward this one
         [Fact]
         public void SphereAndBoxContactsPointFromTheOtherCollider()
         {
@@ -284,7 +284,7 @@ namespace Tests.TF
             Assert.Equal(1f / 6 + 2.25f + 0.3f + 0.75f, rb.mass.I[1, 1], 3);
         }
 
-        // Rule: mass sums — shapes, Rotate, Translate (parallel axes), Add
+        // Mass sums — shapes, Rotate, Translate (parallel axes), Add
         [Fact]
         public void MassTurnsMovesAndAdds()
         {
@@ -375,7 +375,7 @@ namespace Tests.TF
             Assert.True(box.transform.position.y > 0.7f);
         }
 
-        // Rule: auto-disable needs contacts or joints and the flag on
+        // Auto-disable needs contacts or joints and the flag on
         [Fact]
         public void OnlyTouchingBodiesWithAutoDisableOnFallAsleep()
         {
@@ -392,7 +392,7 @@ namespace Tests.TF
             Assert.False(resting.autoEnabled);
         }
 
-        // Rule: an island takes in the sleeping bodies an awake body touches, and wakes them
+        // An island takes in the sleeping bodies an awake body touches, and wakes them
         [Fact]
         public void IslandWakesTheSleepingBodiesAnAwakeOneTouches()
         {
@@ -439,7 +439,7 @@ namespace Tests.TF
             Assert.InRange(turned, expected * 0.97f, expected * 1.03f);
         }
 
-        // Rule: the quaternion and matrix helpers change the value they are called on
+        // The quaternion and matrix helpers change the value they are called on
         [Fact]
         public void QuaternionAndMatrixHelpersChangeTheirOwnValue()
         {
