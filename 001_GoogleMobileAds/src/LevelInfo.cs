@@ -14,7 +14,7 @@ public class LevelInfo
     public int levelNo;
 
     /// <summary>
-    /// Unit not shown here; it is stored as a whole number.
+    /// Seconds the level allows (the timer counts them down); stored as a whole number.
     /// </summary>
     public int levelEndTime;
 
